@@ -39,6 +39,7 @@ namespace UnityEngine
             return true;
         }
 
+        public void LoadRawTextureData(IntPtr data, int size) { }
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
         public void SetPixels32(Color32[] colors) { }
@@ -104,6 +105,11 @@ namespace UnityEngine
         public TextAsset(string text) { content = text ?? ""; }
         public string text { get { return content; } }
         public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(content); } }
+    }
+
+    public static class Caching
+    {
+        public static bool ClearCache() { return true; }
     }
 
     public static class Graphics
