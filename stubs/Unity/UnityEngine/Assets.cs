@@ -79,8 +79,10 @@ namespace UnityEngine
     {
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
-        public bool Create() { return true; }
-        public void Release() { }
+        private bool created;
+        public bool Create() { created = true; return true; }
+        public void Release() { created = false; }
+        public bool IsCreated() { return created; }
         public static RenderTexture active { get; set; }
     }
 

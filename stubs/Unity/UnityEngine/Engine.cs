@@ -19,6 +19,7 @@ namespace UnityEngine
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly Dictionary<(Type, string), MethodInfo> messageCache = new Dictionary<(Type, string), MethodInfo>();
         private static readonly LoopContext context = new LoopContext();
+        private static readonly List<GameObject> builtPrefabs = new List<GameObject>();
         private static Action<string> sceneBuilder;
         private static string sceneToLoad;
         internal static bool building;
@@ -36,6 +37,12 @@ namespace UnityEngine
         /// <summary>Replaces the scene with the one the host's builder creates, then fills the empty references.</summary>
         public static void LoadScene(string sceneName, Action<string> builder)
         {
+            QuitRequested = false;
+            Load(sceneName, builder);
+        }
+
+        private static void Load(string sceneName, Action<string> builder)
+        {
             sceneBuilder = builder;
             SceneName = sceneName;
             InstallContext();
@@ -45,10 +52,12 @@ namespace UnityEngine
             }
             List<GameObject> kept = roots.ToList();
             building = true;
+            builtPrefabs.Clear();
             try
             {
                 builder(sceneName);
-                Serialization.FillScene(SceneObjects(true).Except(kept.SelectMany(k => k.Descendants(true))).ToList());
+                Serialization.FillScene(SceneObjects(true).Except(kept.SelectMany(k => k.Descendants(true)))
+                    .Concat(builtPrefabs.SelectMany(p => p.Descendants(true))).ToList());
             }
             finally
             {
@@ -65,7 +74,9 @@ namespace UnityEngine
         /// <summary>Makes an object outside the scene (a prefab): it has no lifecycle until it is cloned.</summary>
         public static GameObject CreatePrefab(string name, params Type[] components)
         {
-            return new GameObject(name, true, components);
+            var prefab = new GameObject(name, true, components);
+            if (building) builtPrefabs.Add(prefab);
+            return prefab;
         }
 
         /// <summary>Hands an action to the loop thread; it runs in the next frame.</summary>
@@ -105,7 +116,7 @@ namespace UnityEngine
             {
                 string s = sceneToLoad;
                 sceneToLoad = null;
-                LoadScene(s, sceneBuilder);
+                Load(s, sceneBuilder);
             }
         }
 

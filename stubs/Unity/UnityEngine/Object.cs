@@ -59,6 +59,11 @@ namespace UnityEngine
             return Engine.SceneObjects(includeInactive).SelectMany(FindIn<T>).ToArray();
         }
 
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            return Engine.SceneObjects(false).SelectMany(FindIn<Object>).Where(type.IsInstanceOfType).ToArray();
+        }
+
         private static IEnumerable<T> FindIn<T>(GameObject go) where T : Object
         {
             if (go is T g) yield return g;
