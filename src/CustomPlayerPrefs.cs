@@ -1,0 +1,9 @@
+namespace Pref
+{
+    /// <summary>
+    /// PlayerPrefs as PlaylistManager names it.
+    /// </summary>
+    public static class CustomPlayerPrefs
+    {
+    }
+}
