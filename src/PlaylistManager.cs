@@ -212,7 +212,7 @@ public class PlaylistManager : MonoBehaviour
         ScreenLoader.IsActive(true);
         // Playback and the detail view are stopped before changing screens so nothing keeps
         // playing behind the new screen.
-        DeshBoardManager.Instance.Pause_Play_BackPlayer();
+        DeshBoardManager.Instance.Pause_Play_BackPlayer(0);
         DetailManager.Instance.BackFromDetailSceen(true);
         screenManager.SetActiveScreen(isPlaylist
             ? screenManager.playlistScreen
@@ -230,7 +230,7 @@ public class PlaylistManager : MonoBehaviour
         screenManager.ShowExitPopup(SettingManager.GetLocalized("Logout"), SettingManager.GetLocalized("Logout_Not"), SettingManager.GetLocalized("Yes"), SettingManager.GetLocalized("No"), () =>
                        {
                            ScreenLoader.IsActive(true);
-                           DeshBoardManager.Instance.Pause_Play_BackPlayer();
+                           DeshBoardManager.Instance.Pause_Play_BackPlayer(0);
                            DetailManager.Instance.BackFromDetailSceen(true);
                            DeshBoardManager.Instance.ResetDeshBoard();
 
@@ -312,7 +312,7 @@ public class PlaylistManager : MonoBehaviour
                 // duplicate row.
                 if (playlistData.local_id == 0 && purpleDB.ExistsPlaylistCountDB(playlistData.playlist_name) == 0)
                 {
-                    purpleDB.AddPlaylistDB(playlistObj);
+                    purpleDB.AddPlaylistDB(playlistObj, false);
                     Debug.Log("Playlist Added In Cloud and DB: " + playlistObj.id);
                 }
                 else if (playlistData.local_id != 0 && purpleDB.PlaylistExistsDB(playlistData.local_id))
@@ -760,7 +760,7 @@ public class PlaylistManager : MonoBehaviour
                 if (cloudPlaylistAdd.Count > 0)
                 {
                     foreach (var pAdd in cloudPlaylistAdd)
-                        purpleDB.AddPlaylistDB(pAdd);
+                        purpleDB.AddPlaylistDB(pAdd, false);
                 }
 
                 responseDone = true;

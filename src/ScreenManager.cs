@@ -383,7 +383,7 @@ public class ScreenManager : MonoBehaviour
             ToastMessage.ShowToast(SettingManager.GetLocalized("Something_Wrong"), 3);
             apiCompleted = true;
         },
-        encode: true);
+        RawResponse: true);
 
         yield return new WaitUntil(() => apiCompleted);
     }
@@ -758,11 +758,12 @@ public class ScreenManager : MonoBehaviour
         libVLC = new LibVLC(true);
 
         libVLC.SetDialogHandlers(
-            displayLogin: (dialog, title, text, username, store, token) =>
+            error: (title, text) => Task.CompletedTask,
+            login: (dialog, title, text, username, store, token) =>
             {
                 return Task.CompletedTask;
             },
-            displayQuestion: (dialog, title, text, type, cancelText, actionText, secondActionText, token) =>
+            question: (dialog, title, text, type, cancelText, actionText, secondActionText, token) =>
             {
                 dialog.Dismiss();
                 return Task.CompletedTask;
