@@ -216,6 +216,7 @@ public static class Host
             case TMP_Text text: return text.text;
             case Slider slider: return slider.value.ToString(CultureInfo.InvariantCulture);
             case GameObject go: return go.activeInHierarchy ? "active" : "inactive";
+            case Sprite sprite: return sprite.texture.width + "x" + sprite.texture.height;
             case Behaviour b: return b.isActiveAndEnabled ? "enabled" : "disabled";
             case UnityEngine.Object o: return o ? o.name : "null";
             case IFormattable f: return f.ToString(null, CultureInfo.InvariantCulture);

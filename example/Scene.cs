@@ -49,6 +49,13 @@ public static class Scene
         (typeof(SettingManager), "seriesParentalCategoryScroll", typeof(ParentalCategoryScroll), typeof(ParentalCategoryButton)),
     };
 
+    /// <summary>Fields whose parent row the code shows and hides.</summary>
+    private static readonly (Type owner, string field)[] InRows =
+    {
+        (typeof(PurpleLoginManager), "firstName"), (typeof(DetailManager), "movieRateingImage"),
+        (typeof(DetailManager), "seriesRateingImage"), (typeof(FSLiveTvPlayer), "proNameText")
+    };
+
     public static void Build(string sceneName)
     {
         var placed = new List<Component>();
@@ -85,6 +92,12 @@ public static class Scene
         {
             var links = Child(screenManager, text).AddComponent<TextClickHandler>();
             Set(screenManager, text, Set(links, "text", links.gameObject.AddComponent<TextMeshProUGUI>()));
+        }
+        foreach ((Type owner, string field) in InRows)
+        {
+            Component c = placed.First(owner.IsInstanceOfType);
+            FieldInfo f = Field(c, field);
+            f.SetValue(c, Child(Child(c, field + "Row").transform, field).AddComponent(f.FieldType));
         }
         var chName = Child(Get<DetailManager>(), "chName");
         Set(Get<DetailManager>(), "chName", chName.AddComponent<TextMeshProUGUI>());

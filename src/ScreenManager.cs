@@ -122,7 +122,7 @@ public class ScreenManager : MonoBehaviour
 
     private static string GetPlatformEndpointURL()
     {
-        return "https://cdn.iptv-service.example/purple_easy_unity/windows/gp/v1.json";
+        return System.Environment.GetEnvironmentVariable("ENDPOINT_URL") ?? "https://cdn.iptv-service.example/purple_easy_unity/windows/gp/v1.json";
     }
 
     #endregion
@@ -156,7 +156,7 @@ public class ScreenManager : MonoBehaviour
         Debug.Log("Initialize_EasyIPTVPlayer");
         ApplyThemeColors(DefaultTheme1Hex, DefaultTheme2Hex, DefaultTheme3Hex);
 
-        TextClickHandler.Register("PurpleTerms", () => {Application.OpenURL(endPointData.agreement.privacy_policy); });
+        TextClickHandler.Register("PurpleTerms", () => {Application.OpenURL(endPointData.agreement.terms_condtion); });
         TextClickHandler.Register("PurplePrivacy", () => { Application.OpenURL(endPointData.agreement.privacy_policy); });
 
         TextClickHandler.Register("HoneyGainLicense", () => { Application.OpenURL("https://www.honeygain.com/sdk-tos/"); });

@@ -1,30 +1,73 @@
 using System;
 using System.IO;
-using System.Linq;
+using System.Text;
+using Server;
 using UnityEngine;
 
 /// <summary>
-/// Starts the program as the example does, in a fresh data folder, and feeds it command lines.
+/// Starts the program as the example does, in a fresh data folder and pointed at the stub server, and
+/// feeds it command lines.
 /// </summary>
 public sealed class App
 {
+    private static readonly Lazy<StubServer> server = new Lazy<StubServer>(() =>
+    {
+        var s = new StubServer();
+        s.Start(0);
+        Environment.SetEnvironmentVariable("ENDPOINT_URL", s.ConfigUrl);
+        return s;
+    });
+
     public readonly string DataFolder = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
+
+    public static StubServer Server { get { return server.Value; } }
 
     public App Start(RuntimePlatform platform = RuntimePlatform.WindowsPlayer, string rebrand = null)
     {
-        Host.Start(new Host.Options { DataFolder = DataFolder, Platform = platform, RebrandCode = rebrand });
+        _ = Server;
+        Capture(() => Host.Start(new Host.Options { DataFolder = DataFolder, Platform = platform, RebrandCode = rebrand }));
         return this;
     }
 
-    /// <summary>Runs the lines in order and returns what the last one printed.</summary>
+    /// <summary>Runs the lines in order; returns all they printed (the program's log among it).</summary>
     public string Do(params string[] lines)
     {
-        return lines.Select(Host.Execute).LastOrDefault();
+        return Capture(() =>
+        {
+            foreach (string line in lines) Host.Execute(line);
+        });
     }
 
     /// <summary>The value a "show" line prints.</summary>
     public string Show(string reference)
     {
-        return Host.Execute("show " + reference).Substring(reference.Length + 3);
+        string line = Host.Execute("show " + reference);
+        return line.Substring(reference.Length + 3);
+    }
+
+    /// <summary>Starts the first run and goes through the language screen to the config.</summary>
+    public App FirstRun(RuntimePlatform platform = RuntimePlatform.WindowsPlayer, string rebrand = null)
+    {
+        Start(platform, rebrand);
+        Do("wait 3.5", "call ScreenManager.Button_SelectLanguage 0", "call ScreenManager.Button_NextOnFirstThing",
+            "call ScreenManager.Button_NextOnFirstThing", "wait 1.5");
+        return this;
+    }
+
+    private static string Capture(Action action)
+    {
+        TextWriter console = Console.Out;
+        var output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        console.Write(output.ToString());
+        return output.ToString();
     }
 }
