@@ -123,6 +123,7 @@ public static class Scene
             else if (t == typeof(Button)) f.SetValue(component, ButtonShape(component, f.Name));
             else if (t == typeof(RawImage)) f.SetValue(component, VideoShape(component, f.Name).GetComponent<RawImage>());
             else if (t == typeof(VLCPlayerExample)) f.SetValue(component, VideoShape(component, f.Name).AddComponent<VLCPlayerExample>());
+            else if (t == typeof(RectTransform) && name.Contains("prefab")) f.SetValue(component, Child(component, f.Name).transform);
             else if (t == typeof(GameObject) && name.EndsWith("onimage")) f.SetValue(component, Choice(component, f.Name));
             else if (t == typeof(GameObject) && !name.Contains("prefab") && (name.Contains("popup") || name.Contains("panel"))) f.SetValue(component, Tree(component, f.Name, false, 3));
         }
@@ -180,14 +181,12 @@ public static class Scene
         }
     }
 
+    /// <summary>A button (an Image) with an icon (an Image) and a label (a text).</summary>
     private static Button ButtonShape(Component owner, string name)
     {
         GameObject go = Child(owner, name);
         go.AddComponent<Image>();
-        var label = new GameObject(name + "Text");
-        label.transform.SetParent(go.transform);
-        label.AddComponent<Image>();
-        label.AddComponent<TextMeshProUGUI>();
+        AddChildren(go.transform, new[] { 2 }, 0);
         return go.AddComponent<Button>();
     }
 

@@ -54,6 +54,32 @@ public sealed class App
         return this;
     }
 
+    /// <summary>First run, consent, then the vendor login skipped: the add-playlist options are open.</summary>
+    public App ToLoginOptions(RuntimePlatform platform = RuntimePlatform.WindowsPlayer)
+    {
+        FirstRun(platform);
+        Do("call ScreenManager.PurplePolicy_CheckButton", "call ScreenManager.PurplePolicy_IAgree", "wait 1",
+            "call PurpleLoginManager.Button_Skip");
+        return this;
+    }
+
+    /// <summary>Adds the server's Xtream playlist (demo/demo123) from the login options.</summary>
+    public App AddXtream(string name = "Demo", string user = "demo", string password = "demo123")
+    {
+        Do("call AllLoginManager.Button_LoginOption 1", "type AllLoginManager.playlistNameInput " + name,
+            "type AllLoginManager.usernameInput " + user, "type AllLoginManager.passwordInput " + password,
+            "type AllLoginManager.urlInput " + Server.BaseUrl, "call AllLoginManager.Button_Submit", "wait 1.5");
+        return this;
+    }
+
+    /// <summary>From a fresh start to the dashboard of the Xtream playlist (its demo profile).</summary>
+    public App ToDashboard(RuntimePlatform platform = RuntimePlatform.WindowsPlayer)
+    {
+        ToLoginOptions(platform).AddXtream();
+        Do("click PlaylistButtonPrefab.playlistButton", "wait 4");
+        return this;
+    }
+
     private static string Capture(Action action)
     {
         TextWriter console = Console.Out;
