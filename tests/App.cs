@@ -72,11 +72,13 @@ public sealed class App
         return this;
     }
 
-    /// <summary>From a fresh start to the dashboard of the Xtream playlist (its demo profile).</summary>
+    /// <summary>From a fresh start to the dashboard of the Xtream playlist (its demo profile); the first
+    /// fetch asks before movies and series, and both are started.</summary>
     public App ToDashboard(RuntimePlatform platform = RuntimePlatform.WindowsPlayer)
     {
         ToLoginOptions(platform).AddXtream();
-        Do("click PlaylistButtonPrefab.playlistButton", "wait 4");
+        Do("click PlaylistButtonPrefab.playlistButton", "wait 2", "click DataFetchManager.startIn", "wait 1",
+            "click DataFetchManager.startIn", "wait 2");
         return this;
     }
 
