@@ -829,7 +829,7 @@ public class ProfileManager : MonoBehaviour
         bool imageChanged = oldProfile.profile_image != currentProfileImage;
         bool nameChanged = oldProfile.profile_name != nameInput.text;
         string oldPin = (oldProfile.pin == "0") ? string.Empty : oldProfile.pin;
-        bool pinChanged = oldPin != pinInput.text.ToString();
+        bool pinChanged = oldPin != securePin;
 
         // If nothing changed, just update UI
         if (!imageChanged && !nameChanged && !pinChanged)
@@ -908,7 +908,7 @@ public class ProfileManager : MonoBehaviour
         string apiURL = screenManager.endPointData.endpoint.cloud + "/profiles/" + oldProfile.profile_id + "/change_pin";
         Debug.Log($"ApiCall: {apiURL}");
 
-        string jsonBody = "{\"new_pin\":\"" + pinInput.text + "\"}";
+        string jsonBody = "{\"new_pin\":\"" + securePin + "\"}";
         return SendProfileApiRequest(apiURL, jsonBody);
     }
 
@@ -941,7 +941,7 @@ public class ProfileManager : MonoBehaviour
                 }
                 else if (response.Contains("PIN changed successfully"))
                 {
-                    purpleDB.UpdateProfileDB(oldProfile.local_id, pinInput.text, null, null);
+                    purpleDB.UpdateProfileDB(oldProfile.local_id, securePin, null, null);
                 }
 
                 tcs.SetResult(true);
@@ -960,7 +960,7 @@ public class ProfileManager : MonoBehaviour
             else if (apiURL.Contains("rename"))
                 purpleDB.UpdateProfileDB(oldProfile.local_id, null, null, nameInput.text);
             else if (apiURL.Contains("change_pin"))
-                purpleDB.UpdateProfileDB(oldProfile.local_id, pinInput.text, null, null);
+                purpleDB.UpdateProfileDB(oldProfile.local_id, securePin, null, null);
 
             tcs.SetResult(true);
         }
@@ -1062,16 +1062,17 @@ public class ProfileManager : MonoBehaviour
     }
     private void CreatePICategoryObj()
     {
+        int shown = 0;
         for (int i = 0; i < allProfileImages.categories.Count; i++)
         {
             if (!allProfileImages.categories[i].name.Contains("Animated"))
             {
-                if (i >= createdPICategoryObjPool.Count)
+                if (shown >= createdPICategoryObjPool.Count)
                 {
                     PICategoryPrefab createdObj = Instantiate(piCategoryPrefab, piCategoryContent.content);
                     createdPICategoryObjPool.Add(createdObj);
                 }
-                PICategoryPrefab obj = createdPICategoryObjPool[i];
+                PICategoryPrefab obj = createdPICategoryObjPool[shown++];
 
                 obj.profileImageList = allProfileImages.categories[i];
                 obj.piCategoryName.text = allProfileImages.categories[i].name;
