@@ -271,8 +271,7 @@ public class PlaylistManager : MonoBehaviour
                 wwwform.AddField("dns", playlistData.dns);
             }
         }
-        // Only type "2" sends m3u_url here, while the re-download check further down compares
-        // m3u_url for type "3".
+        // Only type "2" sends m3u_url here.
         if (playlistData.type == "2")
         {
             if (!string.IsNullOrEmpty(playlistData.m3u_url))
@@ -328,7 +327,7 @@ public class PlaylistManager : MonoBehaviour
                             (allLoginManager.playlistForEdit?.dns != playlistData.dns ||
                              allLoginManager.playlistForEdit?.username != playlistData.username ||
                              allLoginManager.playlistForEdit?.password != playlistData.password)) ||
-                        (playlistData.type == "3" &&
+                        (playlistData.type == "2" &&
                             allLoginManager.playlistForEdit?.m3u_url != playlistData.m3u_url);
 
                     if (needsReDownload)

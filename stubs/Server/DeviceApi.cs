@@ -160,7 +160,8 @@ namespace Server
             Device device = Accounts.devices.Find(d => d.mac_id == macId);
             if (device == null)
             {
-                ex.Message(404, "Device not found");
+                // A device the portal removed is reported in a 200 reply, as verifyDevice does.
+                Verified(ex, "Device not found");
                 return;
             }
             if (device.mac_key != ex.Param("mac_key"))
