@@ -21,13 +21,15 @@ public static class Scene
 
     private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
+    /// <summary>The root objects, updated in this order: SettingManager comes after the dashboard and detail
+    /// managers, so the Escape that leaves settings is not taken again by the screen it returns to.</summary>
     private static readonly Type[] Managers =
     {
         typeof(EventSystem), typeof(LocalDB), typeof(ScreenLoader), typeof(ToastMessage), typeof(FavHisManager),
-        typeof(ScreenManager), typeof(SettingManager), typeof(PurpleLoginManager), typeof(AllLoginManager),
+        typeof(ScreenManager), typeof(PurpleLoginManager), typeof(AllLoginManager),
         typeof(PlaylistManager), typeof(ProfileManager), typeof(DataFetchManager), typeof(DeshBoardManager),
-        typeof(DetailManager), typeof(FSLiveTvPlayer), typeof(FSMoviePlayer), typeof(FSSeriesPlayer),
-        typeof(LiveTvController), typeof(MovieController), typeof(AnnouncementManager), typeof(TvFocusManager),
+        typeof(DetailManager), typeof(SettingManager), typeof(FSLiveTvPlayer), typeof(FSMoviePlayer), typeof(FSSeriesPlayer),
+        typeof(AnnouncementManager), typeof(TvFocusManager),
         typeof(BSDKController), typeof(BrowserBackHandler)
     };
 
@@ -80,6 +82,10 @@ public static class Scene
         Set(Get<ScreenManager>(), "deviceTypeOnImage", new[] { Choice(Get<ScreenManager>(), "TV"), Choice(Get<ScreenManager>(), "Mobile") });
         Set(Get<SettingManager>(), "allSettingButton", Enumerable.Range(0, 14).Select(i => Tree(Get<SettingManager>(), "SettingButton" + i, true, 3)).ToList());
         Set(Get<SettingManager>(), "allSettingPanel", Enumerable.Range(0, 14).Select(i => Tree(Get<SettingManager>(), "SettingPanel" + i, false, 9, 2, 2)).ToList());
+        // The clock of the top bars: a date text and a time text in a row.
+        GameObject clock = Child(Get<DeshBoardManager>(), "Clock");
+        Set(Get<SettingManager>(), "dateTexts", new TMP_Text[] { Child(clock.transform, "Date").AddComponent<TextMeshProUGUI>() });
+        Set(Get<SettingManager>(), "timeTexts", new TMP_Text[] { Child(clock.transform, "Time").AddComponent<TextMeshProUGUI>() });
         Set(Get<DeshBoardManager>(), "dataScrollButtons", Enumerable.Range(0, 4).Select(i => ButtonShape(Get<DeshBoardManager>(), "DataScrollButton" + i)).ToList());
 
         ScreenManager screenManager = Get<ScreenManager>();
@@ -102,12 +108,153 @@ public static class Scene
         var chName = Child(Get<DetailManager>(), "chName");
         Set(Get<DetailManager>(), "chName", chName.AddComponent<TextMeshProUGUI>());
         chName.AddComponent<MarqueeText>();
+        // Each full-screen player holds the overlay that hides its controls, sharing the player's panels.
+        foreach (Component fs in new Component[] { Get<FSLiveTvPlayer>(), Get<FSMoviePlayer>(), Get<FSSeriesPlayer>() })
+        {
+            Component controls = fs.gameObject.AddComponent(fs is FSLiveTvPlayer ? typeof(LiveTvController) : typeof(MovieController));
+            Set(controls, "hideDelay", 5f);
+            Set(controls, "controllerPanel", Set(fs, "controllerObj", Child(fs, "controllerObj")));
+            Set(controls, "trackGroup", Set(fs, "trackGroup", Tree(fs, "trackGroup", false, 3)));
+            placed.Add(controls);
+        }
+        Set(Get<LiveTvController>(), "contentScroll", Set(Get<FSLiveTvPlayer>(), "contentBtnScrollObj", Child(Get<FSLiveTvPlayer>(), "contentBtnScrollObj")));
+        Set(Get<LiveTvController>(), "epgListObj", Set(Get<FSLiveTvPlayer>(), "epgListScrollObj", Child(Get<FSLiveTvPlayer>(), "epgListScrollObj")));
+        GameObject seasonBtn = Engine.CreatePrefab("SeasonBtn", typeof(Image), typeof(Button));
+        AddChildren(seasonBtn.transform, new[] { 1 }, 0);
+        Set(Get<DetailManager>(), "seasonBtnPrefab", seasonBtn);
+
+        TvShapes(placed);
 
         foreach (Component c in placed)
         {
             Shaped(c);
         }
+
+        // The full-screen players are overlays that the detail screen opens and closes.
+        foreach (Type player in new[] { typeof(FSLiveTvPlayer), typeof(FSMoviePlayer), typeof(FSSeriesPlayer) })
+        {
+            placed.First(player.IsInstanceOfType).gameObject.SetActive(false);
+        }
     }
+
+    #region Android TV
+
+    /// <summary>The TV parts: the login forms' controls are the ones TvFocusManager navigates (each with its focus
+    /// mark and its button's listener, inputs with their Escape blocker); the panels that pick a control when they
+    /// open; the exit popup's buttons; the detail list that keeps the selected cell in view; the announcements list
+    /// that scrolls on the wheel and the arrow keys.</summary>
+    private static void TvShapes(List<Component> placed)
+    {
+        T Get<T>() where T : Component => placed.OfType<T>().First();
+        T Value<T>(Component c, string field) => (T)Field(c, field).GetValue(c);
+        ScreenManager screen = Shaped(Get<ScreenManager>());
+        PurpleLoginManager purple = Shaped(Get<PurpleLoginManager>());
+        AllLoginManager all = Shaped(Get<AllLoginManager>());
+        TvFocusManager tv = Get<TvFocusManager>();
+
+        Button MadeButton(Component owner, string field, Transform parent, UnityEngine.Events.UnityAction onClick)
+        {
+            Button button = ButtonShape(owner, field);
+            button.transform.SetParent(parent);
+            button.onClick.AddListener(onClick);
+            Set(owner, field, button.gameObject);
+            return button;
+        }
+        Button Eye(TMP_InputField input)
+        {
+            Button eye = input.transform.GetChild(1).gameObject.AddComponent<Button>();
+            eye.onClick.AddListener(() => screen.EyeButton(input));
+            return eye;
+        }
+
+        foreach (string f in new[] { "firstName", "lastName", "email", "password", "confirmPassword" })
+        {
+            Set(tv, "p_" + f + "Input", Value<TMP_InputField>(purple, f));
+        }
+        Set(tv, "p_passwordEyeBtn", Eye(Value<TMP_InputField>(purple, "password")));
+        Set(tv, "p_confirmPasswordEyeBtn", Eye(Value<TMP_InputField>(purple, "confirmPassword")));
+        Set(tv, "p_forgotPasswordBtn", MadeButton(purple, "forgetPassword", purple.transform, purple.Button_ForgetPassword));
+        Set(tv, "p_submitBtn", MadeButton(purple, "submitButton", purple.transform, purple.Button_Submit));
+        GameObject purpleScreen = Child(screen, "purpleLogInScreen");
+        purpleScreen.SetActive(false);
+        screen.purpleLogInScreen = purpleScreen;
+        var firstOnLogin = purpleScreen.AddComponent<TvButtonSelected>();
+        Set(firstOnLogin, "firstSelected", Value<TMP_InputField>(purple, "email").gameObject);
+        Set(firstOnLogin, "lastSelected", Value<TMP_InputField>(purple, "email").gameObject);
+
+        // The playlist form: its fields sit in loginField (in loginPanel), whose first active control is picked.
+        GameObject form = Child(all, "loginField");
+        form.transform.SetParent(Value<GameObject>(all, "loginPanel").transform);
+        form.SetActive(false);
+        Set(all, "loginField", form);
+        form.AddComponent<TvButtonSelected>();
+        Set(form.GetComponent<TvButtonSelected>(), "alwaysFirst", true);
+        foreach (string f in new[] { "playlistNameInput", "usernameInput", "passwordInput", "urlInput" })
+        {
+            Value<TMP_InputField>(all, f).transform.SetParent(form.transform);
+        }
+        Set(tv, "al_playlistNameInput", Value<TMP_InputField>(all, "playlistNameInput"));
+        Set(tv, "al_usernameInput", Value<TMP_InputField>(all, "usernameInput"));
+        Set(tv, "al_passwordInput", Value<TMP_InputField>(all, "passwordInput"));
+        Set(tv, "al_PasswordEyeBtn", Eye(Value<TMP_InputField>(all, "passwordInput")));
+        Set(tv, "al_URLInput", Value<TMP_InputField>(all, "urlInput"));
+        Set(tv, "al_submitBtn", MadeButton(all, "submitButton", form.transform, all.Button_Submit));
+        Set(tv, "al_changeCodeBtn", MadeButton(all, "changeCodeButton", form.transform, all.Button_ChangeCode));
+        Set(tv, "al_LoginBtn", MadeButton(all, "loginCodeButton", form.transform, all.Button_LoginCode));
+
+        // The login and register tabs and Skip are the focus manager's own buttons.
+        Shaped(tv);
+        Value<Button>(tv, "p_loginBtn").onClick.AddListener(() => purple.Button_Login_Register(0));
+        Value<Button>(tv, "p_registerBtn").onClick.AddListener(() => purple.Button_Login_Register(1));
+        Value<Button>(tv, "p_skipBtn").onClick.AddListener(purple.Button_Skip);
+
+        foreach (FieldInfo f in SerializedFields(typeof(TvFocusManager)))
+        {
+            if (f.GetValue(tv) is Selectable control)
+            {
+                Focus(control);
+                if (control is TMP_InputField) control.gameObject.AddComponent<TvInputFieldEscapeBlocker>();
+            }
+        }
+
+        // The exit popup picks Cancel; left and right move between its buttons.
+        Button yes = Value<Button>(screen, "popupYesButton");
+        Button no = Value<Button>(screen, "popupNoButton");
+        Focus(yes);
+        Focus(no);
+        yes.navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnRight = no };
+        no.navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnLeft = yes };
+        var popupSelection = Value<GameObject>(screen, "exitPopup").AddComponent<TvButtonSelected>();
+        Set(popupSelection, "IsPopup", true);
+        Set(popupSelection, "firstSelectedInPopup", no.gameObject);
+
+        var contentList = Value<DetailContentBtnController>(Get<DetailManager>(), "contentBtnScroll");
+        var contentScroller = Set(contentList, "scroller", Child(contentList, "scroller").AddComponent<EnhancedScroller>());
+        Set(contentList.gameObject.AddComponent<ScrollFocusHandler>(), "scroller", contentScroller);
+        Set(Focus(Value<Button>(contentList.cellViewPrefab, "contentButton")), "IsDetailContentBtn", true);
+
+        AnnouncementManager announcements = Shaped(Get<AnnouncementManager>());
+        ScrollRect list = Set(announcements, "announceScroll", Child(announcements, "announceScroll").AddComponent<ScrollRect>());
+        list.transform.localPosition = new Vector3(960, 540, 0);
+        ((RectTransform)list.transform).sizeDelta = list.viewport.sizeDelta = new Vector2(1920, 1080);
+        list.content.sizeDelta = new Vector2(1920, 2880);
+        var wheel = list.gameObject.AddComponent<CustomScrollOnMouseWheel>();
+        Set(wheel, "scrollRect", list);
+        Set(wheel, "preventFromThisObj", new List<GameObject> { Value<GameObject>(announcements, "openAnnouncePanel") });
+    }
+
+    /// <summary>A control's focus mark: a hidden Image child that TvButtonFocus shows while the control is selected.</summary>
+    private static TvButtonFocus Focus(Selectable control)
+    {
+        var mark = new GameObject("Focus");
+        mark.transform.SetParent(control.transform);
+        mark.AddComponent<Image>().enabled = false;
+        var focus = control.gameObject.AddComponent<TvButtonFocus>();
+        Set(focus, "focusImage", mark.GetComponent<Image>());
+        return focus;
+    }
+
+    #endregion
 
     #region Shapes
 

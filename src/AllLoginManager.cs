@@ -94,6 +94,7 @@ public class AllLoginManager : MonoBehaviour
 
         deviceID = purpleDB.deviceIDCache;
         deviceKey = purpleDB.deviceKeyCache;
+        e_qrController.onQREncodeFinished += qrEncodeFinished;
 
         if (screenManager.isReBrand)
         {
