@@ -2684,6 +2684,28 @@ public class DetailManager : MonoBehaviour
 
     #endregion
 
+    #region Web Player For Non Playable Stream To Vlc Player
+
+    /// <summary>
+    /// Plays a stream the VLC player cannot open in the web player, over the open full-screen player;
+    /// the page's "exit" returns through that player's back call. A series passes its episodes instead
+    /// of a URL.
+    /// </summary>
+    public void PlayOnWebPlayer(string url, string name, List<EpisodeDataClass> episodes = null, int index = 0)
+    {
+        Debug.Log("VLC Cannot Open The Stream, Play On Web-Player");
+        currentWebPlayer = Instantiate(webPlayerPrefab, webPlayerTransform);
+        currentWebPlayer.isLiveTv = isLive;
+        currentWebPlayer.isMovie = isMovies || isCatchup;
+        currentWebPlayer.isSeries = isSeries;
+        currentWebPlayer.videoURL = url;
+        currentWebPlayer.videoNAME = name;
+        currentWebPlayer.playSeriesEpisodes = episodes;
+        currentWebPlayer.currentVideoIndex = index;
+    }
+
+    #endregion
+
     #region External Function
 
     /// <summary>

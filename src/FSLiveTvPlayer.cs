@@ -98,6 +98,8 @@ public class FSLiveTvPlayer : MonoBehaviour
     private void Start()
     {
         dataFetch = DataFetchManager.Instance;
+        // A stream the VLC player cannot open plays in the web player instead.
+        VLCPlayer.mediaPlayer.EncounteredError += (sender, e) => DetailManager.Instance.PlayOnWebPlayer(VLCPlayer.mediaPlayer.Media.Mrl, chNameText.text);
     }
 
     void FSLiveToast(string message)

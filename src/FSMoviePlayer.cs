@@ -61,6 +61,12 @@ public class FSMoviePlayer : MonoBehaviour
     private int lastHash;
     private float lastFrameTime;
 
+    private void Start()
+    {
+        // A stream the VLC player cannot open plays in the web player instead.
+        VLCPlayer.mediaPlayer.EncounteredError += (sender, e) => DetailManager.Instance.PlayOnWebPlayer(VLCPlayer.mediaPlayer.Media.Mrl, movieName.text);
+    }
+
     /// <summary>
     /// Returns true only when the controls are showing; otherwise closes the track panel and
     /// returns false.

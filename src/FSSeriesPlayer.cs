@@ -35,6 +35,12 @@ public class FSSeriesPlayer : MonoBehaviour
     int num;
     List<EpisodeDataClass> playSeriesEpisodes = new List<EpisodeDataClass>();
 
+    void Start()
+    {
+        // An episode the VLC player cannot open plays in the web player instead, which builds its URL.
+        VLCPlayer.mediaPlayer.EncounteredError += (sender, e) => DetailManager.Instance.PlayOnWebPlayer(null, null, playSeriesEpisodes, currentVideoIndex);
+    }
+
     #region FS Series Toast
     void FSSeriesToast(string message)
     {

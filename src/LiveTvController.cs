@@ -56,13 +56,13 @@ public class LiveTvController : MonoBehaviour
             isMouseMoving = true;
             lastMouseMoveTime = Time.time;
 
-            // While a panel is open, moving the mouse keeps the controls hidden. A panel that was
-            // already auto-hidden is not brought back by mouse movement either.
+            // While a panel is open, moving the mouse keeps the controls hidden. Otherwise it brings
+            // back controls that were auto-hidden.
             if (contentScroll.activeInHierarchy || trackGroup.activeInHierarchy || epgListObj.activeInHierarchy)
             {
                 controllerPanel.SetActive(false);
             }
-            else if (controllerPanel.activeInHierarchy)
+            else if (!controllerPanel.activeInHierarchy)
             {
                 controllerPanel.SetActive(true);
             }

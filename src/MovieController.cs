@@ -48,13 +48,13 @@ public class MovieController : MonoBehaviour
             isMouseMoving = true;
             lastMouseMoveTime = Time.time;
 
-            // Mouse movement hides the controls while the track panel is open, but does not
-            // re-show a panel that was already hidden.
+            // Mouse movement hides the controls while the track panel is open, and otherwise
+            // re-shows a panel that was hidden.
             if (trackGroup.activeInHierarchy)
             {
                 controllerPanel.SetActive(false);
             }
-            else if (controllerPanel.activeInHierarchy) 
+            else if (!controllerPanel.activeInHierarchy) 
             {
                 controllerPanel.SetActive(true);
             }

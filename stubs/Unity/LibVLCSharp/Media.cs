@@ -17,6 +17,12 @@ namespace LibVLCSharp
             this.options = options ?? new string[0];
         }
 
+        /// <summary>The media's location, as VLC is given it.</summary>
+        public string Mrl
+        {
+            get { return uri.AbsoluteUri; }
+        }
+
         internal Shared.Media Native(Shared.LibVLC libVLC)
         {
             if (native == null) native = new Shared.Media(libVLC, uri, options);

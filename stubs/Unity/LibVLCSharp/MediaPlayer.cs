@@ -1,6 +1,7 @@
 // Stand-in for LibVLCSharp 4.x's MediaPlayer and VLCState (the VLC Unity asset's binding), handed on to
-// LibVLCSharp 3.8.5.
+// LibVLCSharp 3.8.5. Its events, raised on VLC threads, run on the loop thread.
 using System;
+using UnityEngine;
 using Shared = LibVLCSharp.Shared;
 
 namespace LibVLCSharp
@@ -27,7 +28,11 @@ namespace LibVLCSharp
         {
             this.libVLC = libVLC;
             native = new Shared.MediaPlayer(libVLC.native);
+            native.EncounteredError += (sender, e) => Engine.Post(() => EncounteredError?.Invoke(this, EventArgs.Empty));
         }
+
+        /// <summary>Raised when VLC meets an error, e.g. a media it cannot open.</summary>
+        public event EventHandler<EventArgs> EncounteredError;
 
         public Media Media
         {
