@@ -24,6 +24,7 @@ public class DeshBoardManager : MonoBehaviour
     public static DeshBoardManager Instance { get; private set; }
 
     [SerializeField] private currentMediaType currentOpenMedia;
+    public currentMediaType CurrentOpenMedia => currentOpenMedia;
 
     #region TOP
     [Header("Top")]

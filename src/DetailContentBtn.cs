@@ -67,7 +67,7 @@ public class DetailContentBtn : EnhancedScrollerCellView
             {
                 // Clicking the channel already playing opens it full screen rather than restarting
                 // it.
-                if (liveContent.stream_id == detailM.openLiveContent.stream_id)
+                if (liveContent.stream_id == detailM.openLiveContent?.stream_id)
                 {
                     detailM.Button_FullScreen();
                 }

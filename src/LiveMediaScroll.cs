@@ -12,12 +12,6 @@ public class LiveMediaScroll : MonoBehaviour, IEnhancedScrollerDelegate
     public EnhancedScrollerCellView cellViewPrefab;
     [HideInInspector] public List<LiveContentDataClass> allLive = new List<LiveContentDataClass>();
 
-    /// <summary>
-    /// True while the row shows the Catch-Up tab, so a tile opens the catch-up detail instead of
-    /// the live one.
-    /// </summary>
-    [HideInInspector] public bool isCatchUp;
-
     void Start()
     {
         Application.targetFrameRate = 60;
@@ -39,7 +33,7 @@ public class LiveMediaScroll : MonoBehaviour, IEnhancedScrollerDelegate
     {
         LiveMediaTile cellView = scroller.GetCellView(cellViewPrefab) as LiveMediaTile;
         cellView.name = "LiveMediaTile " + dataIndex;
-        cellView.SetLiveTile(allLive[dataIndex], isCatchUp);
+        cellView.SetLiveTile(allLive[dataIndex]);
         return cellView;
     }
 }

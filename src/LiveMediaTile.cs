@@ -10,7 +10,6 @@ using UnityEngine.UI;
 public class LiveMediaTile : EnhancedScrollerCellView
 {
     private LiveContentDataClass liveContent;
-    private bool isCatchUp;
 
     [Header("Components")]
     [SerializeField] private Button tileButton;
@@ -46,7 +45,7 @@ public class LiveMediaTile : EnhancedScrollerCellView
             catId = liveContent.categories[0].ToString();
         }
 
-        if (isCatchUp)
+        if (DeshBoardManager.Instance.CurrentOpenMedia == currentMediaType.CatchUp)
         {
             if (SettingManager.Instance.IsCategoryLocked(catId))
             {
@@ -72,10 +71,9 @@ public class LiveMediaTile : EnhancedScrollerCellView
         detailM.SetContentBtnScroll("-1");
     }
 
-    public void SetLiveTile(LiveContentDataClass live, bool catchUp)
+    public void SetLiveTile(LiveContentDataClass live)
     {
         liveContent = live;
-        isCatchUp = catchUp;
         tileName.text = live.name ?? "";
 
         // Hidden until the logo arrives so a reused tile never shows the previous one; stays
