@@ -742,11 +742,11 @@ public class DetailManager : MonoBehaviour
     /// </summary>
     public void SetContentBtnScroll(string catId)
     {
-        // Clear the search input field
-        searchInput.text = "";
-
         // Stores current selected category id
         openCategoryOnDetail = catId;
+
+        // Clear the search input field
+        searchInput.text = "";
 
         if (isLive)
         {
@@ -2090,10 +2090,10 @@ public class DetailManager : MonoBehaviour
             seasonBtn.onClick.RemoveAllListeners();
 
             // Update text
-            seasonBtn.GetComponentInChildren<TMP_Text>().text = $"Season {allSeasonsList[i].seasonNumber}";
+            seasonBtn.GetComponentInChildren<TMP_Text>(true).text = $"Season {allSeasonsList[i].seasonNumber}";
             // Unselected seasons use text alpha 150 out of 255; the selected one is drawn at full
             // alpha.
-            seasonBtn.GetComponentInChildren<TMP_Text>().color = new Color32(255, 255, 255, 150);
+            seasonBtn.GetComponentInChildren<TMP_Text>(true).color = new Color32(255, 255, 255, 150);
 
             // Attach listener
             seasonBtn.gameObject.SetActive(true);
@@ -2103,7 +2103,7 @@ public class DetailManager : MonoBehaviour
                 foreach (var btn in createdSeasonBtnPool)
                 {
                     btn.GetComponent<Image>().material = screenManager.theme2Mat;
-                    btn.GetComponentInChildren<TMP_Text>().color = new Color32(255, 255, 255, 150);
+                    btn.GetComponentInChildren<TMP_Text>(true).color = new Color32(255, 255, 255, 150);
                 }
 
                 // Change Color Of Selected Season Btn

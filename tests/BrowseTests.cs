@@ -239,6 +239,14 @@ public class BrowseTests
         app.Do("type DetailManager.searchInput zzz");
         Assert.Equal("No live TV found.", app.Show("DetailManager.emptyError"));
         Assert.Equal("", app.Do("list DetailContentBtn").Trim());
+
+        // A search in a category, then another tab: the new tab's list and search use its own category.
+        app.Do("call DetailManager.Button_Next_Previous_Category false", "type DetailManager.searchInput learn",
+            "call DetailManager.BackFromDetailSceen", "call DeshBoardManager.Button_Movies", "call DeshBoardManager.Button_Movies",
+            "wait 1", "type DetailManager.searchInput a");
+        Assert.Equal("All", app.Show("DetailManager.allCategoryButton"));
+        Assert.Equal("DetailContentBtn#0 ContentBtn 0: 1 | Fast Lane\nDetailContentBtn#1 ContentBtn 1: 2 | Iron Harbor",
+            app.Do("list DetailContentBtn").Trim());
     }
 
     [Fact]

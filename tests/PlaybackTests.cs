@@ -77,6 +77,13 @@ public class PlaybackTests
         app.Do("click EpisodeBtn#1.episodeButton", "wait 2");
         Assert.Equal("The Station - S02E02 - Lost Luggage", app.Show("FSSeriesPlayer.episodeName"));
         AssertPlays(app, "FSSeriesPlayer.VLCPlayer");
+
+        // Other series reuse the season buttons, the second one hidden for a single season and shown again.
+        app.Do("call FSSeriesPlayer.BackFromFSSeriesPlayer", "wait 1", "click DetailContentBtn#1.contentButton", "wait 2");
+        Assert.Equal("EpisodeBtn#0 EpisodeBtn 0: S1 E1 Deep Waters - S01E01 - The Wreck\n" +
+            "EpisodeBtn#1 EpisodeBtn 1: S1 E2 Deep Waters - S01E02 - Storm Front", app.Do("list EpisodeBtn").Trim());
+        app.Do("click DetailContentBtn#2.contentButton", "wait 2", "click DetailManager.createdSeasonBtnPool[1]");
+        Assert.Equal("EpisodeBtn#0 EpisodeBtn 0: S2 E1 Laugh Lines - S02E01 - Second Chance", app.Do("list EpisodeBtn").Trim());
     }
 
     [Fact]
