@@ -529,7 +529,7 @@ public class PlaylistManager : MonoBehaviour
                     Debug.Log("Activate Playlist Synced With Panel");
                     // The database changed, so the whole build starts over from a fresh read and
                     // this run stops. It ends once a pass reports no change.
-                    CreatePlaylistObj();
+                    CreatePlaylistObj(inStart);
                     yield break;
                 }
                 else
@@ -553,7 +553,7 @@ public class PlaylistManager : MonoBehaviour
                 if (syncMacKey)
                 {
                     Debug.Log("MacKey Playlist Synced With Panel");
-                    CreatePlaylistObj();
+                    CreatePlaylistObj(inStart);
                     yield break;
                 }
                 else

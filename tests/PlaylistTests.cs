@@ -152,14 +152,26 @@ public class PlaylistTests
     public void StartResumesTheLastPlaylistAndProfile()
     {
         var app = ToAliceList();
+        app.Do("call PlaylistManager.Button_AddPlaylist");
+        Code(app, "ACTIVATE1").Do("type AllLoginManager.deviceCodeInput 111111", "call AllLoginManager.Button_Activate", "wait 2");
         app.Do("click PlaylistButtonPrefab.playlistButton", "wait 2", "click ProfileButtonPrefab.pButton", "wait 2",
             "click DataFetchManager.startIn", "wait 1", "click DataFetchManager.startIn", "wait 2");
         Assert.Equal("active", app.Show("ScreenManager.deshBoardScreen"));
 
-        string log = app.Start().Do("wait 6");
-        Assert.Contains("Open Last Profile", log);
-        Assert.Equal("active", app.Show("ScreenManager.deshBoardScreen"));
-        Assert.Equal("Alice", app.Show("ProfileManager.openProfile.profile_name"));
+        lock (App.Server.Gate) App.Server.Accounts.portal_playlists.Find(p => p.id == "502").playlist_name = "Portal TV";
+        try
+        {
+            string log = app.Start().Do("wait 8");
+            Assert.Contains("Activate Playlist Synced With Panel", log);
+            Assert.Contains("Open Last Profile", log);
+            Assert.Equal("active", app.Show("ScreenManager.deshBoardScreen"));
+            Assert.Equal("Alice", app.Show("ProfileManager.openProfile.profile_name"));
+            Assert.NotNull(Stored("Portal TV"));
+        }
+        finally
+        {
+            lock (App.Server.Gate) App.Server.Accounts.portal_playlists.Find(p => p.id == "502").playlist_name = "Portal M3U";
+        }
     }
 
     [Fact]
