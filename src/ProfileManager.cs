@@ -687,7 +687,7 @@ public class ProfileManager : MonoBehaviour
         {
             { "Content-Type", "application/json" }
         };
-        string postData = $"{{\"username\":\"{pldc.data.user.user_id}\",\"password\":\"YOUR_CLOUD_PASSWORD\"}}";
+        string postData = $"{{\"username\":\"{pldc.data.user.user_id}\",\"password\":\"YOUR_MEDIA_SERVICE_PASSWORD\"}}";
 
         SDKTest.SendApiRequest(apiMethod, (SDKTest.RequestType)requestType, headers, postData, null, Mresponse =>
         {

@@ -4,13 +4,23 @@ using Xunit;
 
 public class ProfileTests
 {
-    /// <summary>Logs in as alice from the first run and opens her cloud playlist: its profile screen.</summary>
-    private static App ToCloudProfiles()
+    /// <summary>Logs in as alice from the first run and opens her cloud playlist: its profile screen. With
+    /// expiredToken, the media-cloud token of the login has expired by then.</summary>
+    private static App ToCloudProfiles(bool expiredToken = false)
     {
         var app = new App().FirstRun();
-        app.Do("call ScreenManager.PurplePolicy_CheckButton", "call ScreenManager.PurplePolicy_IAgree", "wait 1",
-            "type PurpleLoginManager.email alice@example.com", "type PurpleLoginManager.password secret123",
-            "call PurpleLoginManager.Button_Submit", "wait 3", "click PlaylistButtonPrefab.playlistButton", "wait 3");
+        lock (App.Server.Gate) App.Server.Accounts.settings.media_token_lifetime_seconds = expiredToken ? -1 : 86400;
+        try
+        {
+            app.Do("call ScreenManager.PurplePolicy_CheckButton", "call ScreenManager.PurplePolicy_IAgree", "wait 1",
+                "type PurpleLoginManager.email alice@example.com", "type PurpleLoginManager.password secret123",
+                "call PurpleLoginManager.Button_Submit", "wait 3");
+        }
+        finally
+        {
+            lock (App.Server.Gate) App.Server.Accounts.settings.media_token_lifetime_seconds = 86400;
+        }
+        app.Do("click PlaylistButtonPrefab.playlistButton", "wait 3");
         return app;
     }
 
@@ -55,7 +65,7 @@ public class ProfileTests
     [Fact]
     public void CreatesAProfileWithNamePinAndImageButNotWithAnEmptyOrTakenName() => WithKids("", () =>
     {
-        var app = ToCloudProfiles();
+        var app = ToCloudProfiles(expiredToken: true);
         app.Do("call ProfileManager.Button_AddProfile", "call ProfileManager.Button_SubmitOnCreateProfile");
         Assert.Equal("Please enter a name.", app.Show("ToastMessage.toastText"));
         app.Do("type ProfileManager.nameInput Kids", "call ProfileManager.Button_SubmitOnCreateProfile");
