@@ -142,7 +142,7 @@ public static class Scene
     /// <summary>The TV parts: the login forms' controls are the ones TvFocusManager navigates (each with its focus
     /// mark and its button's listener, inputs with their Escape blocker); the panels that pick a control when they
     /// open; the exit popup's buttons; the detail list that keeps the selected cell in view; the announcements list
-    /// that scrolls on the wheel and the arrow keys.</summary>
+    /// inside the announcement screen that scrolls on the wheel and the arrow keys.</summary>
     private static void TvShapes(List<Component> placed)
     {
         T Get<T>() where T : Component => placed.OfType<T>().First();
@@ -234,7 +234,9 @@ public static class Scene
         Set(Focus(Value<Button>(contentList.cellViewPrefab, "contentButton")), "IsDetailContentBtn", true);
 
         AnnouncementManager announcements = Shaped(Get<AnnouncementManager>());
-        ScrollRect list = Set(announcements, "announceScroll", Child(announcements, "announceScroll").AddComponent<ScrollRect>());
+        GameObject announcementScreen = Set(screen, "announcementScreen", Child(screen, "announcementScreen"));
+        announcementScreen.SetActive(false);
+        ScrollRect list = Set(announcements, "announceScroll", Child(announcementScreen.transform, "announceScroll").AddComponent<ScrollRect>());
         list.transform.localPosition = new Vector3(960, 540, 0);
         ((RectTransform)list.transform).sizeDelta = list.viewport.sizeDelta = new Vector2(1920, 1080);
         list.content.sizeDelta = new Vector2(1920, 2880);

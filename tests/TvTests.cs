@@ -44,8 +44,11 @@ public class TvTests
     [Fact]
     public void WheelAndArrowKeysScrollTheAnnouncements()
     {
-        var app = new App().FirstRun();
-        app.Do("call AnnouncementManager.Button_Announcement ScreenManager.deshBoardScreen", "mouse 0 0 -0.5", "wait 0.5");
+        var app = new App().FirstRun(RuntimePlatform.Android);
+        app.Do("key DownArrow", "wait 0.5");
+        Assert.Equal(1, double.Parse(app.Show("AnnouncementManager.announceScroll.verticalNormalizedPosition")), 2);
+
+        app.Do("call AnnouncementManager.Button_Announcement ScreenManager.deshBoardScreen", "wait 0.5", "mouse 0 0 -0.5", "wait 0.5");
         Assert.Equal(0.5, double.Parse(app.Show("AnnouncementManager.announceScroll.verticalNormalizedPosition")), 2);
         app.Do("key UpArrow", "wait 0.5");
         Assert.Equal(0.68, double.Parse(app.Show("AnnouncementManager.announceScroll.verticalNormalizedPosition")), 2);
