@@ -9,7 +9,8 @@ public class ProfileTests
     private static App ToCloudProfiles(bool expiredToken = false)
     {
         var app = new App().FirstRun();
-        lock (App.Server.Gate) App.Server.Accounts.settings.media_token_lifetime_seconds = expiredToken ? -1 : 86400;
+        long lifetime = App.Server.Accounts.settings.media_token_lifetime_seconds;
+        lock (App.Server.Gate) App.Server.Accounts.settings.media_token_lifetime_seconds = expiredToken ? -1 : lifetime;
         try
         {
             app.Do("call ScreenManager.PurplePolicy_CheckButton", "call ScreenManager.PurplePolicy_IAgree", "wait 1",
@@ -18,7 +19,7 @@ public class ProfileTests
         }
         finally
         {
-            lock (App.Server.Gate) App.Server.Accounts.settings.media_token_lifetime_seconds = 86400;
+            lock (App.Server.Gate) App.Server.Accounts.settings.media_token_lifetime_seconds = lifetime;
         }
         app.Do("click PlaylistButtonPrefab.playlistButton", "wait 3");
         return app;
