@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Newtonsoft.Json;
@@ -697,10 +698,9 @@ public class LocalDBFortvOS : MonoBehaviour
             string jsonCategories = JsonConvert.SerializeObject(m.categories);
             string jsonLinks = JsonConvert.SerializeObject(m.links);
 
-            // tmdb_id is nullable. A null interpolates as nothing, which leaves an empty value
-            // slot in the VALUES list.
+            // tmdb_id is nullable; a null is written as NULL.
             _SQLite_Execute($@"INSERT INTO MovieContentDataDB (playlist_id, num, name, stream_type, stream_id, tmdb_id, stream_icon, rating, rating_5based, added, is_adult, category_id, container_extension, custom_sid, direct_source, categories_json, links_json) 
-                VALUES ('{Esc(playlistID)}', {m.num}, '{cleanName}', '{Esc(m.stream_type)}', '{Esc(m.stream_id)}', {m.tmdb_id}, '{Esc(m.stream_icon)}', '{Esc(m.rating)}', {m.rating_5based}, '{Esc(m.added)}', '{Esc(m.is_adult)}', '{Esc(m.category_id)}', '{Esc(m.container_extension)}', '{Esc(m.custom_sid)}', '{Esc(m.direct_source)}', '{Esc(jsonCategories)}', '{Esc(jsonLinks)}')");
+                VALUES ('{Esc(playlistID)}', {m.num}, '{cleanName}', '{Esc(m.stream_type)}', '{Esc(m.stream_id)}', {m.tmdb_id?.ToString() ?? "NULL"}, '{Esc(m.stream_icon)}', '{Esc(m.rating)}', {m.rating_5based.ToString(CultureInfo.InvariantCulture)}, '{Esc(m.added)}', '{Esc(m.is_adult)}', '{Esc(m.category_id)}', '{Esc(m.container_extension)}', '{Esc(m.custom_sid)}', '{Esc(m.direct_source)}', '{Esc(jsonCategories)}', '{Esc(jsonLinks)}')");
         }
         _SQLite_Execute("COMMIT");
     }
@@ -755,7 +755,7 @@ public class LocalDBFortvOS : MonoBehaviour
             string jsonCategories = JsonConvert.SerializeObject(s.categories);
 
             _SQLite_Execute($@"INSERT INTO SeriesContentDataDB (playlist_id, num, name, series_id, tmdb_id, cover, plot, cast, director, genre, releaseDate, last_modified, rating, rating_5based, youtube_trailer, episode_run_time, category_id, backdrop_path_json, categories_json) 
-                VALUES ('{Esc(playlistID)}', {s.num}, '{cleanName}', '{Esc(s.series_id)}', {s.tmdb_id}, '{Esc(s.cover)}', '{cleanPlot}', '{cleanCast}', '{cleanDir}', '{Esc(s.genre)}', '{Esc(s.releaseDate)}', '{Esc(s.last_modified)}', '{Esc(s.rating)}', {s.rating_5based}, '{Esc(s.youtube_trailer)}', '{Esc(s.episode_run_time)}', '{Esc(s.category_id)}', '{Esc(jsonBackdrops)}', '{Esc(jsonCategories)}')");
+                VALUES ('{Esc(playlistID)}', {s.num}, '{cleanName}', '{Esc(s.series_id)}', {s.tmdb_id?.ToString() ?? "NULL"}, '{Esc(s.cover)}', '{cleanPlot}', '{cleanCast}', '{cleanDir}', '{Esc(s.genre)}', '{Esc(s.releaseDate)}', '{Esc(s.last_modified)}', '{Esc(s.rating)}', {s.rating_5based.ToString(CultureInfo.InvariantCulture)}, '{Esc(s.youtube_trailer)}', '{Esc(s.episode_run_time)}', '{Esc(s.category_id)}', '{Esc(jsonBackdrops)}', '{Esc(jsonCategories)}')");
         }
         _SQLite_Execute("COMMIT");
     }
