@@ -393,9 +393,9 @@ public class AllLoginManager : MonoBehaviour
             return;
         }
 
-        // The save is refused only when more than one stored playlist already has this name. A
-        // count of one passes, which lets an edited playlist keep its own name.
-        if (ExistsPlaylistCount(playlistNameInput.text) > 1)
+        // The save is refused when another stored playlist already has this name. An edit passes
+        // a count of one, which lets an edited playlist keep its own name.
+        if (ExistsPlaylistCount(playlistNameInput.text) > (isPlaylistEdit ? 1 : 0))
         {
             AllLoginToast(SettingManager.GetLocalized("Playlist_Unique"));
             return;
@@ -434,7 +434,7 @@ public class AllLoginManager : MonoBehaviour
         // a form POST to the same path.
         void ValidateXstream(Action<bool> callback)
         {
-            string apiUrl = $"{urlInput.text}/player_api.php?username={usernameInput.text}&password={passwordInput.text}";
+            string apiUrl = $"{urlInput.text}/player_api.php?username={Uri.EscapeDataString(usernameInput.text)}&password={Uri.EscapeDataString(passwordInput.text)}";
             Debug.Log($"ApiCall: {urlInput.text}/player_api.php");
 
             SDKTest.SendApiRequest(
@@ -526,7 +526,7 @@ public class AllLoginManager : MonoBehaviour
             return;
         }
 
-        if (ExistsPlaylistCount(playlistNameInput.text) > 1)
+        if (ExistsPlaylistCount(playlistNameInput.text) > (isPlaylistEdit ? 1 : 0))
         {
             AllLoginToast(SettingManager.GetLocalized("Playlist_Unique"));
             return;
@@ -556,7 +556,8 @@ public class AllLoginManager : MonoBehaviour
                     {
                         playlist_name = playlistNameInput.text,
                         type = "2",
-                        m3u_url = usernameInput.text
+                        m3u_url = usernameInput.text,
+                        epg = urlInput.text
                     };
 
                     SavePlaylist(p, playlistForEdit);
@@ -605,7 +606,7 @@ public class AllLoginManager : MonoBehaviour
             return;
         }
 
-        if (ExistsPlaylistCount(playlistNameInput.text) > 1)
+        if (ExistsPlaylistCount(playlistNameInput.text) > (isPlaylistEdit ? 1 : 0))
         {
             AllLoginToast(SettingManager.GetLocalized("Playlist_Unique"));
             return;
@@ -1070,7 +1071,7 @@ public class AllLoginManager : MonoBehaviour
             // callback therefore continues with the next entry and never retries this one.
             var dns = codeDataParse.app_dns[currentDnsIndex++];
 
-            string getUrl = $"{dns.url}/player_api.php?username={username}&password={password}";
+            string getUrl = $"{dns.url}/player_api.php?username={Uri.EscapeDataString(username)}&password={Uri.EscapeDataString(password)}";
             Debug.Log($"ApiCall: {dns.url}/player_api.php");
 
             SDKTest.SendApiRequest(
@@ -1354,6 +1355,7 @@ public class AllLoginManager : MonoBehaviour
     // Skip Activate Ui
     public void Button_Skip()
     {
+        CancelInvoke(nameof(Button_LoginWithQrCodeRetry));
         optionPanel.SetActive(true);
         loginPanel.SetActive(false);
         loginField.SetActive(false);
@@ -1578,8 +1580,8 @@ public class AllLoginManager : MonoBehaviour
         loginWithQrCodePanel.SetActive(true);
 
         // Polling for the scanned code starts 10 seconds after opening and repeats every 30
-        // seconds. It is cancelled on success, on an authentication failure and on a request
-        // error.
+        // seconds. It is cancelled on success, on an authentication failure, on a request error
+        // and when the panel is left with Skip or Back.
         InvokeRepeating(nameof(Button_LoginWithQrCodeRetry), 10, 30);
     }
 
@@ -1768,9 +1770,17 @@ public class AllLoginManager : MonoBehaviour
             {
                 Debug.Log("======------>" + response);
 
-                JObject json = JObject.Parse(response);
-                string ip = json["ip"].ToString();
-                tcs.SetResult(ip);
+                try
+                {
+                    JObject json = JObject.Parse(response);
+                    string ip = json["ip"].ToString();
+                    tcs.SetResult(ip);
+                }
+                catch (Exception)
+                {
+                    // A reply without an ip counts as a lookup error.
+                    tcs.SetResult("127.0.0.1");
+                }
             },
 
             // Error
@@ -1828,11 +1838,14 @@ public class AllLoginManager : MonoBehaviour
 
                     Debug.Log("Delete Playlist Old Category/Content Data");
 
-                    List<ProfileDataClass> profiles = purpleDB.GetAllProfileDB().FindAll(pro => pro.playlist_id == playlistId).ToList();
+                    // A cloud playlist kept after logout has cloud profiles, linked by its cloud id,
+                    // whose favourites are keyed by their profile_id.
+                    List<ProfileDataClass> profiles = purpleDB.GetAllProfileDB().FindAll(pro => pro.playlist_id == playlistId || (!string.IsNullOrEmpty(edit.id) && pro.playlist_id == edit.id)).ToList();
 
                     foreach (ProfileDataClass profile in profiles)
                     {
                         purpleDB.DeleteFavoritesByProfileId(profile.playlist_id);
+                        purpleDB.DeleteFavoritesByProfileId(profile.profile_id);
                     }
 
                     SettingManager.RemoveLockedCategoriesKey(playlistId);
@@ -1977,11 +1990,13 @@ public class AllLoginManager : MonoBehaviour
                 else if (playlistManager.playlistFromDB.Count > 0)
                 {
                     Debug.Log("Goto Playlist Screen");
+                    CancelInvoke(nameof(Button_LoginWithQrCodeRetry));
                     playlistManager.CreatePlaylistObj(false);
                 }
                 else
                 {
                     Debug.Log("Goto option Panel");
+                    CancelInvoke(nameof(Button_LoginWithQrCodeRetry));
                     screenManager.SetActiveScreen(screenManager.allLoginsScreen);
                     optionPanel.SetActive(true);
                     loginPanel.SetActive(false);

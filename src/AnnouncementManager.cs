@@ -179,16 +179,23 @@ public class AnnouncementManager : MonoBehaviour
             }
 
             string decryptedResponse = response;
-            // The payload is wrapped four times, so exactly four DecodeToken passes are needed
-            // before it parses as JSON.
-            for (int i = 0; i < 4; i++)
+            CodeDataParse jsonResponse = null;
+            try
             {
-                decryptedResponse = SDKTest.DecodeToken(decryptedResponse);
-            }
+                // The payload is wrapped four times, so exactly four DecodeToken passes are needed
+                // before it parses as JSON.
+                for (int i = 0; i < 4; i++)
+                {
+                    decryptedResponse = SDKTest.DecodeToken(decryptedResponse);
+                }
 
-            // Malformed text after decoding makes JsonUtility throw, and the callback is then
-            // never called.
-            CodeDataParse jsonResponse = JsonUtility.FromJson<CodeDataParse>(decryptedResponse);
+                jsonResponse = JsonUtility.FromJson<CodeDataParse>(decryptedResponse);
+            }
+            catch (Exception ex)
+            {
+                // Malformed text counts as a failure: the callback gets null.
+                Debug.LogError("LogingWithCode: " + ex.Message);
+            }
 
             callback?.Invoke(jsonResponse);
         }, 

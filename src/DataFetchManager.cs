@@ -231,8 +231,8 @@ public class DataFetchManager : MonoBehaviour
                 Debug.Log("➡️ Live DB empty — fetching from API");
                 liveLoaderUI.ShowLoader();
 
-                liveCategories = await GetApiData<List<CategoryDataClass>>($"{loadPlaylist.dns}/player_api.php?username={loadPlaylist.username}&password={loadPlaylist.password}&action=get_live_categories");
-                liveContents = await GetApiData<List<LiveContentDataClass>>($"{loadPlaylist.dns}/player_api.php?username={loadPlaylist.username}&password={loadPlaylist.password}&action=get_live_streams");
+                liveCategories = await GetApiData<List<CategoryDataClass>>($"{loadPlaylist.dns}/player_api.php?username={Uri.EscapeDataString(loadPlaylist.username)}&password={Uri.EscapeDataString(loadPlaylist.password)}&action=get_live_categories");
+                liveContents = await GetApiData<List<LiveContentDataClass>>($"{loadPlaylist.dns}/player_api.php?username={Uri.EscapeDataString(loadPlaylist.username)}&password={Uri.EscapeDataString(loadPlaylist.password)}&action=get_live_streams");
 
                 purpleDB.SaveCategoryDB(playlistId, "live", liveCategories);
                 // Content is saved in batches of 500, going by the last argument.
@@ -249,8 +249,8 @@ public class DataFetchManager : MonoBehaviour
                 Debug.Log("➡️ Movie DB empty — fetching from API");
                 movieLoaderUI.ShowLoader();
 
-                movieCategories = await GetApiData<List<CategoryDataClass>>($"{loadPlaylist.dns}/player_api.php?username={loadPlaylist.username}&password={loadPlaylist.password}&action=get_vod_categories");
-                movieContents = await GetApiData<List<MovieContentDataClass>>($"{loadPlaylist.dns}/player_api.php?username={loadPlaylist.username}&password={loadPlaylist.password}&action=get_vod_streams");
+                movieCategories = await GetApiData<List<CategoryDataClass>>($"{loadPlaylist.dns}/player_api.php?username={Uri.EscapeDataString(loadPlaylist.username)}&password={Uri.EscapeDataString(loadPlaylist.password)}&action=get_vod_categories");
+                movieContents = await GetApiData<List<MovieContentDataClass>>($"{loadPlaylist.dns}/player_api.php?username={Uri.EscapeDataString(loadPlaylist.username)}&password={Uri.EscapeDataString(loadPlaylist.password)}&action=get_vod_streams");
 
                 purpleDB.SaveCategoryDB(playlistId, "movie", movieCategories);
                 purpleDB.SaveMovieContentDB(playlistId, movieContents, 500);
@@ -267,8 +267,8 @@ public class DataFetchManager : MonoBehaviour
                 Debug.Log("➡️ Series DB empty — fetching from API");
                 seriesLoaderUI.ShowLoader();
 
-                seriesCategories = await GetApiData<List<CategoryDataClass>>($"{loadPlaylist.dns}/player_api.php?username={loadPlaylist.username}&password={loadPlaylist.password}&action=get_series_categories");
-                seriesContents = await GetApiData<List<SeriesContentDataClass>>($"{loadPlaylist.dns}/player_api.php?username={loadPlaylist.username}&password={loadPlaylist.password}&action=get_series");
+                seriesCategories = await GetApiData<List<CategoryDataClass>>($"{loadPlaylist.dns}/player_api.php?username={Uri.EscapeDataString(loadPlaylist.username)}&password={Uri.EscapeDataString(loadPlaylist.password)}&action=get_series_categories");
+                seriesContents = await GetApiData<List<SeriesContentDataClass>>($"{loadPlaylist.dns}/player_api.php?username={Uri.EscapeDataString(loadPlaylist.username)}&password={Uri.EscapeDataString(loadPlaylist.password)}&action=get_series");
 
                 purpleDB.SaveCategoryDB(playlistId, "series", seriesCategories);
                 purpleDB.SaveSeriesContentDB(playlistId, seriesContents, 500);
@@ -278,6 +278,7 @@ public class DataFetchManager : MonoBehaviour
         catch (System.Exception ex)
         {
             Debug.LogError($"❌ Error while fetching Xstream data: {ex}");
+            DataFetchToast(SettingManager.GetLocalized("Something_Wrong"));
         }
         finally
         {
@@ -432,10 +433,19 @@ public class DataFetchManager : MonoBehaviour
 
                 ScreenLoader.IsActive(true);
                 deshBoardManager.Pause_Play_BackPlayer(0);
-                // Autoplays the first item of "All"; this throws if the playlist parsed to no
-                // streams, and that exception is not caught because it is raised inside finally.
-                detailManager.OnLiveMediaButtonClick(categorizedLive[0].content[0]);
-                detailManager.SetContentBtnScroll("-1");
+                // Autoplays the first item of "All"; a playlist that gave no streams goes back to
+                // the playlist list with a message instead.
+                if (liveContents.Count > 0)
+                {
+                    detailManager.OnLiveMediaButtonClick(categorizedLive[0].content[0]);
+                    detailManager.SetContentBtnScroll("-1");
+                }
+                else
+                {
+                    ScreenLoader.IsActive(false);
+                    DataFetchToast(SettingManager.GetLocalized("Something_Wrong"));
+                    screenManager.SetActiveScreen(screenManager.playlistScreen);
+                }
             }
         }
     }
@@ -568,6 +578,7 @@ public class DataFetchManager : MonoBehaviour
         catch (System.Exception ex)
         {
             Debug.LogError($"❌ Error while fetching Xstream data: {ex}");
+            DataFetchToast(SettingManager.GetLocalized("Something_Wrong"));
         }
         finally
         {
@@ -627,7 +638,7 @@ public class DataFetchManager : MonoBehaviour
     private async Task<bool> ValidateXstream()
     {
         // Step 1: Try GET with query string (Most Players)
-        string url_1 = loadPlaylist.dns + "/player_api.php?username=" + loadPlaylist.username + "&password=" + loadPlaylist.password;
+        string url_1 = loadPlaylist.dns + "/player_api.php?username=" + Uri.EscapeDataString(loadPlaylist.username) + "&password=" + Uri.EscapeDataString(loadPlaylist.password);
         Debug.Log("ApiCall: " + loadPlaylist.dns + "/player_api.php");
         bool success = await TrySendRequest(url_1, SDKTest.RequestType.GET, null);
         if (success) return success;
@@ -703,11 +714,17 @@ public class DataFetchManager : MonoBehaviour
             form,
             success: response =>
             {
-                // A response without "auth_token" throws inside the callback, so the task never
-                // completes and the awaiting fetch hangs.
-                var json = JObject.Parse(response);
-                string token = json["auth_token"].ToString();
-                tcs.TrySetResult((true, token));
+                // A response without "auth_token" fails as the error path does.
+                try
+                {
+                    var json = JObject.Parse(response);
+                    string token = json["auth_token"].ToString();
+                    tcs.TrySetResult((true, token));
+                }
+                catch (Exception)
+                {
+                    tcs.TrySetResult((false, string.Empty));
+                }
             },
             error: error =>
             {
@@ -743,14 +760,23 @@ public class DataFetchManager : MonoBehaviour
                 }
 
                 string decodeCode = response;
-                // The payload is run through DecodeToken four times in succession before it parses
-                // as JSON.
-                for (int i = 0; i < 4; i++)
+                CodeDataParse EndPoint = null;
+                try
                 {
-                    decodeCode = SDKTest.DecodeToken(decodeCode);
+                    // The payload is run through DecodeToken four times in succession before it
+                    // parses as JSON.
+                    for (int i = 0; i < 4; i++)
+                    {
+                        decodeCode = SDKTest.DecodeToken(decodeCode);
+                    }
+                    Debug.Log("DecodeResponse: " + decodeCode);
+                    EndPoint = JsonUtility.FromJson<CodeDataParse>(decodeCode);
                 }
-                Debug.Log("DecodeResponse: " + decodeCode);
-                CodeDataParse EndPoint = JsonUtility.FromJson<CodeDataParse>(decodeCode);
+                catch (Exception ex)
+                {
+                    // Malformed text counts as a failure: the callback gets null.
+                    Debug.LogError("LogingWithCode: " + ex.Message);
+                }
                 callback?.Invoke(EndPoint);
             },
             error: error =>
@@ -806,13 +832,12 @@ public class DataFetchManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs at most once per UTC calendar day across all playlists, since the key is global. It
-    /// clears the sections whose auto-update setting is 1, so only the playlist opened first that
-    /// day is refreshed.
+    /// Runs at most once per UTC calendar day for each playlist, since the key holds its id. It
+    /// clears the sections whose auto-update setting is 1.
     /// </summary>
     private void CheckForDailyUpdate(string playlistId)
     {
-        string lastDate = PlayerPrefs.GetString(LastUpdateKey, "");
+        string lastDate = PlayerPrefs.GetString(LastUpdateKey + playlistId, "");
         string now = DateTime.UtcNow.ToString("yyyy-MM-dd");
 
         if (lastDate != now)
@@ -821,7 +846,7 @@ public class DataFetchManager : MonoBehaviour
             if (SettingManager.AutoUpdateChannel == 1) ClearDatabase(playlistId, 1);
             if (SettingManager.AutoUpdateMovie == 1) ClearDatabase(playlistId, 2);
             if (SettingManager.AutoUpdateSeries == 1) ClearDatabase(playlistId, 3);
-            PlayerPrefs.SetString(LastUpdateKey, now);
+            PlayerPrefs.SetString(LastUpdateKey + playlistId, now);
             PlayerPrefs.Save();
         }
         else
@@ -947,10 +972,17 @@ public class DataFetchManager : MonoBehaviour
             type: SDKTest.RequestType.GET,
             success: response =>
             {
-                // The network callback completes the task; a deserialization exception here leaves
-                // the task never completed.
-                T result = JsonConvert.DeserializeObject<T>(response);
-                tcs.SetResult(result);
+                // The network callback completes the task; a body that does not deserialize fails
+                // it as the error path does.
+                try
+                {
+                    T result = JsonConvert.DeserializeObject<T>(response);
+                    tcs.SetResult(result);
+                }
+                catch (Exception ex)
+                {
+                    tcs.SetException(ex);
+                }
             },
             error: error =>
             {
@@ -1111,7 +1143,7 @@ public class DataFetchManager : MonoBehaviour
     private string XstreamApiUrl(string action)
     {
         // Credentials go in the query string, as in the inline URLs above.
-        return loadPlaylist.dns + "/player_api.php?username=" + loadPlaylist.username + "&password=" + loadPlaylist.password + "&action=" + action;
+        return loadPlaylist.dns + "/player_api.php?username=" + Uri.EscapeDataString(loadPlaylist.username) + "&password=" + Uri.EscapeDataString(loadPlaylist.password) + "&action=" + action;
     }
 
     private string OneStreamApiUrl(string action, string mediaType)
@@ -1178,11 +1210,10 @@ public class DataFetchManager : MonoBehaviour
             {
                 string logoUrl = Regex.Match(line, @"tvg-logo=""([^""]+)""").Groups[1].Value;
                 string groupTitle = Regex.Match(line, @"group-title=""([^""]+)""").Groups[1].Value;
-                // The title is the text after the first comma only; a title that itself contains a
-                // comma is cut at that comma, e.g. "#EXTINF:-1 group-title=\"News\",A, B" yields
-                // "A".
-                var nameSplit = line.Split(',');
-                string title = nameSplit.Length > 1 ? nameSplit[1].Trim() : "";
+                // The title is all the text after the first comma outside the quoted attributes,
+                // e.g. "#EXTINF:-1 group-title=\"News, Local\",A, B" yields "A, B".
+                Match titleMatch = Regex.Match(line, @"^(?:[^"",]|""[^""]*"")*,(.*)$");
+                string title = titleMatch.Success ? titleMatch.Groups[1].Value.Trim() : "";
                 // If the next line starts with "#" or the entry is the last line, the stream gets
                 // an empty link rather than borrowing a later URL.
                 string link = (i + 1 < lines.Length && !lines[i + 1].Trim().StartsWith("#")) ? lines[i + 1].Trim() : "";

@@ -236,9 +236,9 @@ public class LocalDB : MonoBehaviour
         {
             return;
         }
-        // This counts the rows that already have the same playlist name. Insertion stops only when
-        // the count is greater than 1.
-        if (ExistsPlaylistCountDB(playlist.playlist_name) > 1) // - 1 bcs already added playlist count is 1 (playlist_name already exists)
+        // This counts the rows that already have the same playlist name. Insertion stops when
+        // there is any.
+        if (ExistsPlaylistCountDB(playlist.playlist_name) > 0)
         {
             Debug.LogError("Playlist with name '" + playlist.playlist_name + "' already exists! Cannot insert duplicate.");
             return;

@@ -224,6 +224,7 @@ public class ProfileManager : MonoBehaviour
             if (!accessTokenObtained)
             {
                 Debug.LogError("Failed to retrieve access token.");
+                ScreenLoader.IsActive(false);
                 ProfileToast(SettingManager.GetLocalized("Something_Wrong"));
                 return;
             }
@@ -254,6 +255,8 @@ public class ProfileManager : MonoBehaviour
         }, error =>
         {
             Debug.LogError(error);
+            ScreenLoader.IsActive(false);
+            ProfileToast(SettingManager.GetLocalized("Something_Wrong"));
         }, false);    
     }
     
@@ -769,7 +772,7 @@ public class ProfileManager : MonoBehaviour
                 { "Content-Type", "application/json" },
                 { "Authorization", $"Bearer {SDKTest.GetPurplelogin().data.access_token}" },
             };
-            string postData = $"{{\"playlist_id\":\"{openPlaylist.id}\",\"profile_name\":\"{nameInput.text}\",\"pin\":\"{securePin}\",\"parental_pin\":\"\",\"profile_image\":\"{currentProfileImage}\"}}";
+            string postData = $"{{\"playlist_id\":\"{openPlaylist.id}\",\"profile_name\":{JsonConvert.ToString(nameInput.text)},\"pin\":\"{securePin}\",\"parental_pin\":\"\",\"profile_image\":\"{currentProfileImage}\"}}";
 
             SDKTest.SendApiRequest(apiMethod, (SDKTest.RequestType)requestType, headers, postData, null, response =>
             {
@@ -897,7 +900,7 @@ public class ProfileManager : MonoBehaviour
         string jsonBody = "{" +
                           $"\"playlist_id\":\"{openPlaylist.id}\"," +
                           $"\"profile_id\":\"{oldProfile.profile_id}\"," +
-                          $"\"profile_name\":\"{nameInput.text}\"," +
+                          $"\"profile_name\":{JsonConvert.ToString(nameInput.text)}," +
                           $"\"profile_image\":\"{currentProfileImage}\"" +
                           "}";
         return SendProfileApiRequest(apiURL, jsonBody);
@@ -1122,7 +1125,7 @@ public class ProfileManager : MonoBehaviour
     async Task<bool> ValidateXstreamAsync(PlaylistDataClass playlist)
     {
         Debug.Log("Validating Xstream...");
-        string xstreamApi = playlist.dns + "/player_api.php?username=" + playlist.username + "&password=" + playlist.password;
+        string xstreamApi = playlist.dns + "/player_api.php?username=" + Uri.EscapeDataString(playlist.username) + "&password=" + Uri.EscapeDataString(playlist.password);
         Debug.Log($"ApiCall: {playlist.dns}/player_api.php");
         bool getResult = await PostOrGetLoginApiCall(xstreamApi, SDKTest.RequestType.GET);
         if(getResult) return getResult;
@@ -1144,8 +1147,7 @@ public class ProfileManager : MonoBehaviour
 
         SDKTest.SendApiRequest(url, type, null, null, formData, response =>
         {
-            ParseXstreamApiResponse(response);
-            tcs.TrySetResult(true);
+            tcs.TrySetResult(ParseXstreamApiResponse(response));
 
         }, error =>
         {
@@ -1182,9 +1184,17 @@ public class ProfileManager : MonoBehaviour
 
         SDKTest.SendApiRequest(m3uApi, SDKTest.RequestType.POST, null, null, form33, response =>
         {
-            string apiToken = JObject.Parse(response)["auth_token"].ToString();
+            try
+            {
+                string apiToken = JObject.Parse(response)["auth_token"].ToString();
 
-            tcs.TrySetResult(true);
+                tcs.TrySetResult(true);
+            }
+            catch (Exception)
+            {
+                // A reply without a token fails as the error path does.
+                tcs.TrySetResult(false);
+            }
 
         }, error => tcs.TrySetResult(false)
         , true);

@@ -189,7 +189,7 @@ public static class SDKTest
         {
             case "1":
             case "5":
-                return playlist.dns + "/player_api.php?username=" + playlist.username + "&password=" + playlist.password + "&action=" + xtreamAction + "&" + query;
+                return playlist.dns + "/player_api.php?username=" + Uri.EscapeDataString(playlist.username) + "&password=" + Uri.EscapeDataString(playlist.password) + "&action=" + xtreamAction + "&" + query;
             case "4":
                 return playlist.dns + "/play/b2c/v1/" + oneStreamAction + "/" + mediaType + "?token=" + playlist.auth_token + "&" + query;
             default:

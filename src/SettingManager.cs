@@ -530,7 +530,7 @@ public class SettingManager : MonoBehaviour
         // fail.
         void ValidateXstream(System.Action<string> callback)
         {
-            string url = playlistInfo.dns + "/player_api.php?username=" + playlistInfo.username + "&password=" + playlistInfo.password;
+            string url = playlistInfo.dns + "/player_api.php?username=" + System.Uri.EscapeDataString(playlistInfo.username) + "&password=" + System.Uri.EscapeDataString(playlistInfo.password);
             Debug.Log("ApiCall: " + playlistInfo.dns + "/player_api.php");
             SDKTest.SendApiRequest(url, SDKTest.RequestType.GET, null, null, null,
                 (response) =>
@@ -1078,6 +1078,7 @@ public class SettingManager : MonoBehaviour
 
     public void Setting_ParentalControl()
     {
+        settingNameText.text = GetLocalized("Parental_Control");
         OpenSetting(12);  
         string userId = !string.IsNullOrEmpty(profileManager.openPlaylist.user_id) ? profileManager.openProfile.local_id.ToString() : profileManager.openPlaylist.local_id.ToString();
         // Snapshots the locked set on entry so that HasLockedCategoryChanged can compare against

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using Server;
 using UnityEngine;
 using Xunit;
@@ -52,6 +53,27 @@ public class BrowseTests
         Assert.Equal(20, LocalDB.Instance.GetLiveContentDB(Local()).Count);
         Assert.StartsWith("All:20,Recently Added:20,Favorite:0,News:2,Sports:2,Kids:2,Action:2",
             Names(DataFetchManager.Instance.categorizedLive));
+
+        // The list can no longer be downloaded: a refresh says so and goes back to the playlists.
+        WithDemoPassword("changed", () => app.Do("call SettingManager.RefreshAll", "wait 2"));
+        Assert.Equal("Something went wrong, please try again later.", app.Show("ToastMessage.toastText"));
+        Assert.Equal("active", app.Show("ScreenManager.playlistScreen"));
+        Assert.Equal("inactive", app.Show("ScreenLoader.loaderPanel"));
+    }
+
+    /// <summary>Runs the action while the panel's demo account has another password.</summary>
+    private static void WithDemoPassword(string password, Action action)
+    {
+        IptvAccount demo = App.Server.Panels.iptv_accounts.Find(a => a.username == "demo");
+        lock (App.Server.Gate) demo.password = password;
+        try
+        {
+            action();
+        }
+        finally
+        {
+            lock (App.Server.Gate) demo.password = "demo123";
+        }
     }
 
     [Fact]
@@ -85,6 +107,23 @@ public class BrowseTests
         Assert.Equal(6, LocalDB.Instance.GetLiveContentDB(Local()).Count);
         Assert.Empty(LocalDB.Instance.GetMovieContentDB(Local()));
         Assert.Contains(App.Server.RequestLog, r => r.StartsWith("GET /panel/eu/player_api.php") && r.Contains("get_live_streams"));
+
+        // The code API answers text that is not the code's settings: the start and the announcements give up on it.
+        JObject endpoint = (JObject)App.Server.App.config["endpoint"];
+        string api = (string)endpoint["app_api_endpoint"];
+        lock (App.Server.Gate) endpoint["app_api_endpoint"] = App.Server.BaseUrl + "/ip?code=";
+        try
+        {
+            app.Start().Do("wait 6");
+            Assert.Equal("inactive", app.Show("ScreenLoader.loaderPanel"));
+            app.Do("call AnnouncementManager.Button_Announcement ScreenManager.playlistScreen", "wait 1");
+            Assert.Equal("active", app.Show("ScreenManager.announcementScreen"));
+            Assert.Equal("inactive", app.Show("ScreenLoader.loaderPanel"));
+        }
+        finally
+        {
+            lock (App.Server.Gate) endpoint["app_api_endpoint"] = api;
+        }
     }
 
     [Fact]
@@ -102,14 +141,19 @@ public class BrowseTests
         Assert.Contains("Running old Day", app.Start().Do("wait 6"));
         Assert.DoesNotContain(App.Server.RequestLog.Skip(before), r => r.Contains("_streams"));
 
-        PlayerPrefs.SetString("LastUpdateDate", "2000-01-01");
+        string key = "LastUpdateDate" + LocalDB.Instance.GetAllPlaylistsDB()[0].local_id;
+        PlayerPrefs.SetString(key, "2000-01-01");
         PlayerPrefs.Save();
         before = App.Server.RequestLog.Length;
         Assert.Contains("New Day Arrived", app.Start().Do("wait 6"));
         string[] daily = App.Server.RequestLog.Skip(before).ToArray();
         Assert.Contains(daily, r => r.Contains("get_live_streams"));
         Assert.Contains(daily, r => r.EndsWith("get_series"));
-        Assert.Equal(DateTime.UtcNow.ToString("yyyy-MM-dd"), PlayerPrefs.GetString("LastUpdateDate"));
+        Assert.Equal(DateTime.UtcNow.ToString("yyyy-MM-dd"), PlayerPrefs.GetString(key));
+
+        // The panel now refuses the account: the refresh ends and the dashboard stays usable.
+        WithDemoPassword("changed", () => app.Do("call SettingManager.RefreshMovie", "wait 3"));
+        Assert.Equal("active", app.Show("ScreenManager.deshBoardScreen"));
     }
 
     [Fact]

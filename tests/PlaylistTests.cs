@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using Server;
 using Xunit;
 
@@ -52,6 +53,28 @@ public class PlaylistTests
         Assert.Contains("Demo | https://**************** | Local", app.Do("list PlaylistButtonPrefab"));
         PlaylistDataClass p = Stored("Demo");
         Assert.Equal(("1", "demo", "demo123", App.Server.BaseUrl), (p.type, p.username, p.password, p.dns));
+
+        app.AddXtream();
+        Assert.Equal("A playlist with this name already exists.", app.Show("ToastMessage.toastText"));
+        Assert.Single(LocalDB.Instance.GetAllPlaylistsDB());
+
+        // A password with characters that a query string reserves reaches the panel as typed.
+        var sam = new IptvAccount { username = "sam", password = "p&ss+1", status = "Active", expires_in_days = 30 };
+        lock (App.Server.Gate) App.Server.Panels.iptv_accounts.Add(sam);
+        try
+        {
+            app.AddXtream("Sam", "sam", "p&ss+1");
+            Assert.Equal("p&ss+1", Stored("Sam").password);
+            app.Do("click PlaylistButtonPrefab#1.playlistButton", "wait 2",
+                "click DataFetchManager.startIn", "wait 1", "click DataFetchManager.startIn", "wait 2");
+            Assert.Equal("Sam", app.Show("ProfileManager.openPlaylist.playlist_name"));
+            Assert.Equal("active", app.Show("ScreenManager.deshBoardScreen"));
+            Assert.Equal(6, LocalDB.Instance.GetLiveContentDB(Stored("Sam").local_id.ToString()).Count);
+        }
+        finally
+        {
+            lock (App.Server.Gate) App.Server.Panels.iptv_accounts.Remove(sam);
+        }
     }
 
     [Fact]
@@ -63,9 +86,10 @@ public class PlaylistTests
         Assert.Equal("Something went wrong, please try again later.", app.Show("ToastMessage.toastText"));
 
         string url = App.Server.BaseUrl + "/get.php?username=demo&password=demo123&type=m3u_plus&output=ts";
-        app.Do("type AllLoginManager.usernameInput " + url, "call AllLoginManager.Button_Submit", "wait 1.5");
+        string epg = App.Server.BaseUrl + "/xmltv.php?username=demo&password=demo123";
+        app.Do("type AllLoginManager.usernameInput " + url, "type AllLoginManager.urlInput " + epg, "call AllLoginManager.Button_Submit", "wait 1.5");
         Assert.Contains("Tv | https://**************** | Local", app.Do("list PlaylistButtonPrefab"));
-        Assert.Equal(("2", url), (Stored("Tv").type, Stored("Tv").m3u_url));
+        Assert.Equal(("2", url, epg), (Stored("Tv").type, Stored("Tv").m3u_url, Stored("Tv").epg));
     }
 
     [Fact]
@@ -110,6 +134,22 @@ public class PlaylistTests
 
     [Fact]
     public void ActivationCodeAddsThePanelPlaylists()
+    {
+        // The IP check answers a page, not JSON: the device is still verified.
+        JObject config = App.Server.App.config;
+        string checkIp = (string)config["api_key"]["check_ip"];
+        lock (App.Server.Gate) config["api_key"]["check_ip"] = App.Server.BaseUrl + "/legal/terms";
+        try
+        {
+            ActivationCode();
+        }
+        finally
+        {
+            lock (App.Server.Gate) config["api_key"]["check_ip"] = checkIp;
+        }
+    }
+
+    private static void ActivationCode()
     {
         var app = Code(new App().ToLoginOptions(), "ACTIVATE1");
         Assert.Equal("active", app.Show("AllLoginManager.activateCodePanel"));
@@ -177,7 +217,21 @@ public class PlaylistTests
     [Fact]
     public void OpensAPlaylistFromItsRow()
     {
-        var app = new App().ToDashboard();
+        var app = new App().ToLoginOptions().AddXtream();
+        IptvAccount demo = App.Server.Panels.iptv_accounts.Find(a => a.username == "demo");
+        lock (App.Server.Gate) demo.status = "Banned";
+        try
+        {
+            app.Do("click PlaylistButtonPrefab.playlistButton", "wait 2");
+            Assert.Equal("Something went wrong, please try again later.", app.Show("ToastMessage.toastText"));
+            Assert.Equal("active", app.Show("ScreenManager.playlistScreen"));
+        }
+        finally
+        {
+            lock (App.Server.Gate) demo.status = "Active";
+        }
+
+        app.Do("click PlaylistButtonPrefab.playlistButton", "wait 2", "click DataFetchManager.startIn", "wait 1", "click DataFetchManager.startIn", "wait 2");
         Assert.Equal("active", app.Show("ScreenManager.deshBoardScreen"));
         Assert.Equal(Stored("Demo").local_id.ToString(), SDKTest.GetLastPlaylist());
     }
@@ -192,6 +246,18 @@ public class PlaylistTests
         app.Do("type AllLoginManager.playlistNameInput Renamed", "call AllLoginManager.Button_Submit", "wait 1.5");
         Assert.Contains("Renamed | https://**************** | Local", app.Do("list PlaylistButtonPrefab"));
         Assert.Equal(id, Stored("Renamed").local_id);
+
+        // A cloud playlist kept after logout: another server drops the favourites of its cloud profile.
+        app = ToAliceList();
+        app.Do("click PlaylistButtonPrefab.playlistButton", "wait 2", "click ProfileButtonPrefab.pButton", "wait 2", "click DataFetchManager.startIn",
+            "wait 1", "click DataFetchManager.startIn", "wait 2", "call DeshBoardManager.Button_LiveTv", "call DeshBoardManager.Button_LiveTv", "wait 1",
+            "call DetailManager.Button_FavOnLiveTv DetailManager.unFavImageLive", "call DetailManager.BackFromDetailSceen",
+            "call SettingManager.Button_Setting", "call SettingManager.Button_Logout", "call SettingManager.Logout_On_Logout 1", "wait 1");
+        Assert.Single(LocalDB.Instance.GetAllFavoritesDB());
+        app.Do("call PlaylistManager.Button_Edit", "click PlaylistButtonPrefab.playlistButton",
+            "type AllLoginManager.urlInput " + App.Server.BaseUrl + "/panel/eu", "call AllLoginManager.Button_Submit", "wait 1.5");
+        Assert.Equal(App.Server.BaseUrl + "/panel/eu", Stored("Alice Cloud TV").dns);
+        Assert.Empty(LocalDB.Instance.GetAllFavoritesDB());
     }
 
     [Fact]

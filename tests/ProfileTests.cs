@@ -111,7 +111,17 @@ public class ProfileTests
         var app = ToCloudProfiles();
         app.Do("call ProfileManager.Button_DeleteProfile", "click ProfileButtonPrefab#1.pButton");
         Assert.Equal("Delete Profile", app.Show("ScreenManager.popupHeaderText"));
-        app.Do("click ScreenManager.popupYesButton", "wait 3");
+
+        // The cloud refuses the first try: the loader goes and the profile stays.
+        CloudProfile kids = Cloud("Kids");
+        lock (App.Server.Gate) App.Server.Accounts.media_users[0].profiles.Remove(kids);
+        app.Do("click ScreenManager.popupYesButton", "wait 2");
+        lock (App.Server.Gate) App.Server.Accounts.media_users[0].profiles.Add(kids);
+        Assert.Equal("inactive", app.Show("ScreenLoader.loaderPanel"));
+        Assert.Equal("Something went wrong, please try again later.", app.Show("ToastMessage.toastText"));
+        Assert.Contains("Kids", app.Do("list ProfileButtonPrefab"));
+
+        app.Do("click ProfileButtonPrefab#1.pButton", "click ScreenManager.popupYesButton", "wait 3");
         Assert.DoesNotContain("Kids", app.Do("list ProfileButtonPrefab"));
         Assert.Null(Cloud("Kids"));
     });
