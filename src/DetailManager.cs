@@ -2413,8 +2413,17 @@ public class DetailManager : MonoBehaviour
 
         catchUpDateScroll.scroller.ReloadData();
 
-        // Click On First Date Btn To Show its Data
-        CatchupDateButtonClick(0);
+        // Click On First Date Btn To Show its Data; with no archived dates the list of the last
+        // channel is emptied instead.
+        if (groupedEpg.Count > 0)
+        {
+            CatchupDateButtonClick(0);
+        }
+        else
+        {
+            catchUpDetailScroll.currentDateEpgs = new List<EpgDataClass>();
+            catchUpDetailScroll.scroller.ReloadData();
+        }
         ScreenLoader.IsActive(false);
     }
 

@@ -211,12 +211,12 @@ public class FSMoviePlayer : MonoBehaviour
         ))
         {
             // (2) Format that UTC time in the exact pattern you need
-            timeStr = catchUpStartTimeUtc.ToString("yyyy-MM-dd:HH-mm");
+            timeStr = catchUpStartTimeUtc.ToString("yyyy-MM-dd:HH-mm", CultureInfo.InvariantCulture);
         }
         else
         {
-            var catchUpStartTime = System.DateTime.ParseExact(epgData.start, "yyyy-MM-dd HH:mm:ss", null);
-            timeStr = catchUpStartTime.ToString("yyyy-MM-dd:HH-mm");
+            var catchUpStartTime = System.DateTime.ParseExact(epgData.start, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            timeStr = catchUpStartTime.ToString("yyyy-MM-dd:HH-mm", CultureInfo.InvariantCulture);
         }
 
         string catchUpUrl = profile.dns + "/timeshift/" + profile.username + "/" + profile.password + "/" + duration + "/" + timeStr + "/" + streamId + ".m3u8";

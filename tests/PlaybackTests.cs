@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Server;
 using Xunit;
 
@@ -96,7 +97,18 @@ public class PlaybackTests
         app.Do("click CatchUpDateBtn#1.dateButton");
         string last = app.Do("list CatchUpDetailBtn").Split('\n')[0];
         Assert.EndsWith(" | 11:00 PM - 12:00 AM", last);
-        app.Do("click CatchUpDetailBtn#0.catchUpDetailButton", "wait 2");
+        // The recording's start is written the same on a device whose clock reads 23.00.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("fi-FI");
+        try
+        {
+            app.Do("click CatchUpDetailBtn#0.catchUpDetailButton");
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+        app.Do("wait 2");
         Assert.Equal(last.Split(": ")[1].Split(" | ")[0], app.Show("FSMoviePlayer.movieName"));
         string start = DateTime.Today.AddHours(-1).ToUniversalTime().ToString("yyyy-MM-dd:HH-mm");
         Assert.Contains(App.Server.RequestLog, r => r.StartsWith("GET /timeshift/demo/demo123/60/" + start + "/201.wav"));
@@ -105,6 +117,21 @@ public class PlaybackTests
         app.Do("call DetailManager.CheckBackCall", "click ScreenManager.popupYesButton");
         Assert.Equal("active", app.Show("DetailManager.catchUpDetailObject"));
         Assert.Equal("inactive", app.Show("DetailManager.fsMoviePlayer.gameObject"));
+
+        // A catch-up channel whose guide has nothing archived yet lists no dates and no programmes.
+        Channel news = App.Server.Panels.channels.Find(c => c.stream_id == 101);
+        lock (App.Server.Gate) news.tv_archive_duration = 0;
+        try
+        {
+            app.Do("click DetailContentBtn#1.contentButton", "wait 2.5");
+            Assert.Equal("inactive", app.Show("ScreenLoader.loaderPanel"));
+            Assert.Equal("", app.Do("list CatchUpDateBtn").Trim());
+            Assert.Equal("", app.Do("list CatchUpDetailBtn").Trim());
+        }
+        finally
+        {
+            lock (App.Server.Gate) news.tv_archive_duration = 3;
+        }
     }
 
     [Fact]
