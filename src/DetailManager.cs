@@ -1400,11 +1400,15 @@ public class DetailManager : MonoBehaviour
 
                 startTimer = true;
 
-                // Update "Next Program" if available
+                // Update "Next Program" if available, else clear the previous channel's
                 if (epgList.Count() > 1)
                 {
                     nextProName.text = Encoding.UTF8.GetString(Convert.FromBase64String(epgList[1].title));
                     nextProDuration.text = $"{GetFormattedTime(epgList[1].start_timestamp)} - {GetFormattedTime(epgList[1].stop_timestamp)}";
+                }
+                else
+                {
+                    nextProName.text = nextProDuration.text = "";
                 }
 
                 screenManager.SetContent_ForceRebuild(epgDetailObj.GetComponent<RectTransform>());

@@ -35,6 +35,23 @@ public class PlaybackTests
         Assert.Matches("^~[0-9]+ min$", app.Show("DetailManager.chRemainingTime"));
         AssertPlays(app, "DetailManager.livePlayer");
 
+        // A channel whose guide has only the programme on now shows no next one, then News One its own again.
+        Channel world = App.Server.Panels.channels.Find(c => c.stream_id == 102);
+        lock (App.Server.Gate) world.guide_ahead = 1;
+        try
+        {
+            app.Do("click DetailContentBtn#1.contentButton", "wait 1.5");
+            Assert.Equal("World News", app.Show("DetailManager.chName"));
+            Assert.Contains(app.Show("DetailManager.nowProName"), new[] { "Global Desk", "Interview Hour" });
+            Assert.Equal("", app.Show("DetailManager.nextProName"));
+        }
+        finally
+        {
+            lock (App.Server.Gate) world.guide_ahead = 0;
+        }
+        app.Do("click DetailContentBtn#0.contentButton", "wait 1.5");
+        Assert.Contains(app.Show("DetailManager.nextProName"), programmes);
+
         app.Do("call DetailManager.Button_Mute_Unmute_Live");
         Assert.Equal("inactive", app.Show("DetailManager.unMuteImageLive"));
         Assert.Equal("False", app.Show("DetailManager.livePlayerVolume"));

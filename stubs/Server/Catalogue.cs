@@ -356,7 +356,7 @@ namespace Server
             {
                 return new JObject { ["epg_listings"] = new JArray() };
             }
-            int count = int.TryParse(limit, out int n) && n > 0 ? n : 4;
+            int count = Math.Min(int.TryParse(limit, out int n) && n > 0 ? n : 4, c.guide_ahead > 0 ? c.guide_ahead : int.MaxValue);
             long current = NowUnix() / SlotSeconds(c);
             return new JObject { ["epg_listings"] = EpgJson(c, current, current + count - 1, false) };
         }
@@ -373,7 +373,7 @@ namespace Server
             long slot = SlotSeconds(c);
             long now = NowUnix();
             long first = (now - Math.Max(1, c.tv_archive_duration) * 86400L) / slot;
-            long last = (now + 86400L) / slot;
+            long last = c.guide_ahead > 0 ? now / slot + c.guide_ahead - 1 : (now + 86400L) / slot;
             return new JObject { ["epg_listings"] = EpgJson(c, first, last, true) };
         }
 

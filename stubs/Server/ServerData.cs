@@ -200,6 +200,8 @@ namespace Server
         public int slot_minutes = 30;
         /// <summary>Programme titles, repeated in turn; no guide when empty.</summary>
         public List<string> programmes = new List<string>();
+        /// <summary>Programmes the guide lists from the one on now (a day's when 0).</summary>
+        public int guide_ahead;
     }
 
     public class Movie
