@@ -972,7 +972,7 @@ public class WebPlayer : MonoBehaviour
 
     /// <summary>
     /// Same as the movie template, plus a Next button that sends "NextEpisode". The player here
-    /// starts muted with autoplay on.
+    /// starts with autoplay on.
     /// </summary>
     readonly string SeriesHtmlTemplate = @"
 <!DOCTYPE html>
@@ -1364,7 +1364,7 @@ public class WebPlayer : MonoBehaviour
             controls: false,
             autoplay: true,
             preload: 'auto',
-            muted: true
+            muted: false
         });
 
         const playPauseButton = document.getElementById('playPauseButton');
@@ -1696,7 +1696,7 @@ public class WebPlayer : MonoBehaviour
                 htmlContent = MovieHtmlTemplate.Replace("HOSTURL_", BrowserBackHandler.Instace.hostURL)
                                                .Replace("{{VIDEO_URL}}", JsStringContent(videoURL))
                                                .Replace("{{VIDEO_NAME}}", JsStringContent(videoNAME))
-                                               .Replace("{{RECENTTIME}}", "0")
+                                               .Replace("{{RECENTTIME}}", string.IsNullOrEmpty(recentTIME) ? "0" : recentTIME)
                                                .Replace("{{EXIT_TITLE}}", JsStringContent(SettingManager.GetLocalized("Exit")))
                                                .Replace("{{EXIT_MESSAGE}}", JsStringContent(SettingManager.GetLocalized("Exit_Player_Note")))
                                                .Replace("{{CANCEL_TXT}}", JsStringContent(SettingManager.GetLocalized("Cancel")))
@@ -1713,7 +1713,7 @@ public class WebPlayer : MonoBehaviour
             htmlContent = SeriesHtmlTemplate.Replace("HOSTURL_", BrowserBackHandler.Instace.hostURL)
                                             .Replace("{{VIDEO_URL}}", JsStringContent(videoURL))
                                             .Replace("{{VIDEO_NAME}}", JsStringContent(videoNAME))
-                                            .Replace("{{RECENTTIME}}", "0")
+                                            .Replace("{{RECENTTIME}}", string.IsNullOrEmpty(recentTIME) ? "0" : recentTIME)
                                             .Replace("{{EXIT_TITLE}}", JsStringContent(SettingManager.GetLocalized("Exit")))
                                             .Replace("{{EXIT_MESSAGE}}", JsStringContent(SettingManager.GetLocalized("Exit_Player_Note")))
                                             .Replace("{{CANCEL_TXT}}", JsStringContent(SettingManager.GetLocalized("Cancel")))

@@ -178,6 +178,22 @@ public class PlaybackTests
         Assert.Equal("inactive", app.Show("DetailManager.fsLiveTvPlayer.gameObject"));
         Assert.Equal("active", app.Show("DetailManager.liveDetailObject"));
         Assert.Equal("Football TV", app.Show("DetailManager.chName"));
+
+        // An episode plays in the web player with its sound on: the page has no unmute control.
+        app.Do("call DetailManager.BackFromDetailSceen", "call DeshBoardManager.Button_Series", "call DeshBoardManager.Button_Series", "wait 2");
+        SeriesSeason first = App.Server.Panels.series.Find(x => x.series_id == 2001).seasons[0];
+        lock (App.Server.Gate) first.episodes.Remove("Snowbound");
+        try
+        {
+            app.Do("click EpisodeBtn#2.episodeButton", "wait 2");
+        }
+        finally
+        {
+            lock (App.Server.Gate) first.episodes.Add("Snowbound");
+        }
+        string html = app.Show("DetailManager.currentWebPlayer.webglWebView.WebView.Html");
+        Assert.Contains("Snowbound", html);
+        Assert.DoesNotContain("muted: true", html);
     }
 
     [Fact]
