@@ -91,11 +91,11 @@ public class ScrollFocusHandler : MonoBehaviour
                 float viewSizeWorld = viewport.rect.height;
                 float overflow = itemTop - viewTop;
 
-                // The overflow is taken as a share of the scrollable range and scaled by frame
-                // time. With content 1000, viewport 400 and overflow 60, t is 0.1. At 60 fps the
-                // step is 0.1 × 0.0167 × 1000 ≈ 1.67, which is clamped to 1.
+                // The overflow is taken as a share of the scrollable range, which is the step that
+                // just brings the item's edge to the viewport's. With content 1000, viewport 400
+                // and overflow 60, t is 0.1.
                 float t = overflow / (contentSizeWorld - viewSizeWorld);
-                scrollRect.verticalNormalizedPosition = Mathf.Clamp01(scrollRect.verticalNormalizedPosition + t * Time.deltaTime * 1000);
+                scrollRect.verticalNormalizedPosition = Mathf.Clamp01(scrollRect.verticalNormalizedPosition + t);
             }
             else if (itemBottom < viewBottom)
             {
@@ -104,7 +104,7 @@ public class ScrollFocusHandler : MonoBehaviour
                 float overflow = viewBottom - itemBottom;
 
                 float t = overflow / (contentSizeWorld - viewSizeWorld);
-                scrollRect.verticalNormalizedPosition = Mathf.Clamp01(scrollRect.verticalNormalizedPosition - t * Time.deltaTime * 1000);
+                scrollRect.verticalNormalizedPosition = Mathf.Clamp01(scrollRect.verticalNormalizedPosition - t);
             }
         }
 
@@ -126,7 +126,7 @@ public class ScrollFocusHandler : MonoBehaviour
 
                 float t = overflow / (contentSizeWorld - viewSizeWorld);
 
-                scrollRect.horizontalNormalizedPosition = Mathf.Clamp01(scrollRect.horizontalNormalizedPosition + t * Time.deltaTime * 1000);
+                scrollRect.horizontalNormalizedPosition = Mathf.Clamp01(scrollRect.horizontalNormalizedPosition + t);
             }
             else if (itemLeft < viewLeft)
             {
@@ -136,7 +136,7 @@ public class ScrollFocusHandler : MonoBehaviour
 
                 float t = overflow / (contentSizeWorld - viewSizeWorld);
 
-                scrollRect.horizontalNormalizedPosition = Mathf.Clamp01(scrollRect.horizontalNormalizedPosition - t * Time.deltaTime * 1000);
+                scrollRect.horizontalNormalizedPosition = Mathf.Clamp01(scrollRect.horizontalNormalizedPosition - t);
             }
         }
     }

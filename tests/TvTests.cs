@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -55,6 +56,22 @@ public class TvTests
 
         app.Do("click AnnounceObj#1.announceButton", "mouse 0 0 -0.5", "wait 0.5");
         Assert.Equal(0.68, double.Parse(app.Show("AnnouncementManager.announceScroll.verticalNormalizedPosition")), 2);
+
+        // A list that keeps the selected row in view moves by just the part of the row that lies past
+        // its top and left edges: 60 of the 600 it can scroll each way, 0.1, in one frame.
+        var rows = new GameObject("Rows").AddComponent<ScrollRect>();
+        rows.viewport.sizeDelta = new Vector2(400, 400);
+        rows.content.sizeDelta = new Vector2(1000, 1000);
+        rows.verticalNormalizedPosition = rows.horizontalNormalizedPosition = 0.5f;
+        var row = new GameObject("Row");
+        row.transform.SetParent(rows.content);
+        row.transform.localPosition = new Vector3(-210, 210, 0);
+        typeof(ScrollFocusHandler).GetField("scrollRect", BindingFlags.Instance | BindingFlags.NonPublic)
+            .SetValue(rows.gameObject.AddComponent<ScrollFocusHandler>(), rows);
+        EventSystem.current.SetSelectedGameObject(row);
+        app.Do("mouse 0 0");
+        Assert.Equal(0.6, rows.verticalNormalizedPosition, 3);
+        Assert.Equal(0.4, rows.horizontalNormalizedPosition, 3);
     }
 
     [Fact]
