@@ -34,7 +34,8 @@ public class EpisodeBtn : EnhancedScrollerCellView
     public void SetEpisodeDetail(EpisodeDataClass ep)
     {
         episodeData = ep;
-        // Stops any load started for the entry this recycled tile showed before.
+        // Stops the coroutine started for the entry this recycled tile showed before; a download
+        // it started still calls back, and SetDetail drops a sprite that is not for this entry.
         StopAllCoroutines();
         StartCoroutine(SetDetail());
     }
@@ -48,9 +49,10 @@ public class EpisodeBtn : EnhancedScrollerCellView
         // loading gives null.
         episodeImage.enabled = false;
 
+        EpisodeDataClass requested = episodeData;
         ImageCacheManager.GetImage(episodeData.info.movie_image, (sprite) =>
             {
-                if (sprite != null)
+                if (sprite != null && requested == episodeData)
                 {
                     episodeImage.sprite = sprite;
                     episodeImage.enabled = true;

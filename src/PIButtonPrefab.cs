@@ -29,9 +29,10 @@ public class PIButtonPrefab : MonoBehaviour
         // sprite keeps it hidden.
         this.pImage.enabled = false;
         
+        PIDataClass requested = this.piData;
         ImageCacheManager.GetImage(this.piData.imageUrl, sprite =>
         {
-            if (sprite != null)
+            if (sprite != null && requested == this.piData)
             {
                 this.pImage.sprite = sprite;
                 this.pImage.enabled = true;
