@@ -164,9 +164,6 @@ public class FSLiveTvPlayer : MonoBehaviour
         // ---------------------------------------------------------------
 
         this.openLiveContentForFSPlayer = liveContent;
-        // Cleared so the progress timer does not run against the previous channel's times while
-        // the new listings load.
-        startTimer = false;
 
         chNameText.text = "";
         proNameText.text = "";
@@ -179,6 +176,9 @@ public class FSLiveTvPlayer : MonoBehaviour
         unFavImage.enabled = !FavHisManager.Instance.IsFavorite("livetv", openLiveContentForFSPlayer.stream_id);
 
         IsDataAvailable(true);
+        // Cleared after IsDataAvailable turned it on, so the progress timer does not run against
+        // the previous channel's times while the new listings load.
+        startTimer = false;
 
         chNameText.text = liveContent.name;
 
@@ -249,6 +249,9 @@ public class FSLiveTvPlayer : MonoBehaviour
         var url = SDKTest.BuildURL_GetEPG(ProfileManager.Instance.openPlaylist, currentStreamId);
         SDKTest.SendApiRequest(url, SDKTest.RequestType.GET, null, null, null, response =>
         {
+            // A late answer for a channel no longer shown, or after leaving full screen, is dropped.
+            if (currentStreamId != openLiveContentForFSPlayer.stream_id || !gameObject.activeInHierarchy)
+                return;
             var epgResponse = JsonUtility.FromJson<EpgResponse>(response);
             long now = DateTimeOffset.Now.ToUnixTimeSeconds();
             // 604800 seconds, one week from now.
@@ -577,7 +580,7 @@ public class FSLiveTvPlayer : MonoBehaviour
         AsyncGPUReadback.Request(
           downsampleRT,
           0,
-          TextureFormat.RGB24,
+          TextureFormat.RGBA32,
           OnReadback
         );
     }
@@ -593,6 +596,9 @@ public class FSLiveTvPlayer : MonoBehaviour
             Debug.LogWarning("GPU readback failed");
             return;
         }
+        // The player was left, and its texture released, before this readback came back.
+        if (downsampleRT == null)
+            return;
 
         var data = req.GetData<Color32>(0);
         int w = downsampleRT.width, h = downsampleRT.height;

@@ -332,7 +332,7 @@ public class FSMoviePlayer : MonoBehaviour
         AsyncGPUReadback.Request(
           downsampleRT,
           0,
-          TextureFormat.RGB24,
+          TextureFormat.RGBA32,
           OnReadback
         );
     }
@@ -347,6 +347,9 @@ public class FSMoviePlayer : MonoBehaviour
             Debug.LogWarning("GPU readback failed");
             return;
         }
+        // The player was left, and its texture released, before this readback came back.
+        if (downsampleRT == null)
+            return;
 
         var data = req.GetData<Color32>(0);
         int w = downsampleRT.width, h = downsampleRT.height;

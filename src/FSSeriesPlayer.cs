@@ -274,7 +274,7 @@ public class FSSeriesPlayer : MonoBehaviour
         Graphics.Blit(VLCPlayer.texture, downsampleRT);
 
         // Readback 요청
-        UnityEngine.Rendering.AsyncGPUReadback.Request(downsampleRT, 0, TextureFormat.RGB24, OnReadback);
+        UnityEngine.Rendering.AsyncGPUReadback.Request(downsampleRT, 0, TextureFormat.RGBA32, OnReadback);
     }
 
     /// <summary>
@@ -289,6 +289,9 @@ public class FSSeriesPlayer : MonoBehaviour
             Debug.LogWarning("GPU readback failed");
             return;
         }
+        // The player was left, and its texture released, before this readback came back.
+        if (downsampleRT == null)
+            return;
 
         var data = req.GetData<Color32>(0);
 
