@@ -565,8 +565,8 @@ public class ScreenManager : MonoBehaviour
     {
         for (int i = 0; i < deviceTypeOnImage.Length; i++)
         {
-            deviceTypeOnImage[i].SetActive(id == 0);
-            deviceTypeOnImage[i].transform.parent.GetComponent<Image>().enabled = id != 0;
+            deviceTypeOnImage[i].SetActive(i == id);
+            deviceTypeOnImage[i].transform.parent.GetComponent<Image>().enabled = i != id;
         }
         string deviceType = id == 0 ? "TV" : "Mobile";
         deviceTypeNoteText.text = "We detect your device type is " + deviceType + ".\nPlease choose correct one for better performance.";

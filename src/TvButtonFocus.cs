@@ -101,9 +101,10 @@ public class TvButtonFocus : MonoBehaviour, ISelectHandler, IDeselectHandler
             {
                 item.image.material = GetMaterial(item.targetTheme);
             }
-            if (item.tmpText != null)
+            if (item.tmpText != null && GetMaterial(item.targetTheme) != null)
             {
-                // The text takes the base colour of the theme's material.
+                // The text takes the base colour of the theme's material; with none it keeps its
+                // colour.
                 item.tmpText.color = GetMaterial(item.targetTheme).color;
             }
         }

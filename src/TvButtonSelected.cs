@@ -90,7 +90,7 @@ public class TvButtonSelected : MonoBehaviour
     {
         if (SDKTest.IsAndroidTV())
         {
-            if (IsPopup && lastSelectedBeforPopup != null)
+            if (IsPopup && lastSelectedBeforPopup != null && EventSystem.current != null)
             {
                 EventSystem.current.SetSelectedGameObject(lastSelectedBeforPopup);
                 return;

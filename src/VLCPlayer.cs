@@ -38,7 +38,7 @@ public class VLCPlayer : MonoBehaviour
             case "Paused": OnPaused?.Invoke(); break;
             case "Stopped": OnStopped?.Invoke(); break;
             // float.Parse throws if the data part is missing or not a number.
-            case "Buffering": OnBuffering?.Invoke(float.Parse(data)); break;
+            case "Buffering": OnBuffering?.Invoke(float.Parse(data, System.Globalization.CultureInfo.InvariantCulture)); break;
             case "EndReached": OnEndReached?.Invoke(); break;
         }
     }
@@ -106,6 +106,7 @@ public class VLCPlayer : MonoBehaviour
             Debug.Log($"VLC: Creating/Resizing texture to {width}x{height}");
             _textureWidth = width;
             _textureHeight = height;
+            _videoTexture = new Texture2D(width, height, TextureFormat.RGBA32, false);
             _videoTexture.filterMode = FilterMode.Bilinear;
             _videoTexture.wrapMode = TextureWrapMode.Clamp;
 
