@@ -231,8 +231,8 @@ public class DataFetchManager : MonoBehaviour
                 Debug.Log("➡️ Live DB empty — fetching from API");
                 liveLoaderUI.ShowLoader();
 
-                liveCategories = await GetApiData<List<CategoryDataClass>>($"{loadPlaylist.dns}/player_api.php?username={Uri.EscapeDataString(loadPlaylist.username)}&password={Uri.EscapeDataString(loadPlaylist.password)}&action=get_live_categories");
-                liveContents = await GetApiData<List<LiveContentDataClass>>($"{loadPlaylist.dns}/player_api.php?username={Uri.EscapeDataString(loadPlaylist.username)}&password={Uri.EscapeDataString(loadPlaylist.password)}&action=get_live_streams");
+                liveCategories = await GetApiData<List<CategoryDataClass>>(XstreamApiUrl("get_live_categories"));
+                liveContents = await GetApiData<List<LiveContentDataClass>>(XstreamApiUrl("get_live_streams"));
 
                 purpleDB.SaveCategoryDB(playlistId, "live", liveCategories);
                 // Content is saved in batches of 500, going by the last argument.
@@ -249,8 +249,8 @@ public class DataFetchManager : MonoBehaviour
                 Debug.Log("➡️ Movie DB empty — fetching from API");
                 movieLoaderUI.ShowLoader();
 
-                movieCategories = await GetApiData<List<CategoryDataClass>>($"{loadPlaylist.dns}/player_api.php?username={Uri.EscapeDataString(loadPlaylist.username)}&password={Uri.EscapeDataString(loadPlaylist.password)}&action=get_vod_categories");
-                movieContents = await GetApiData<List<MovieContentDataClass>>($"{loadPlaylist.dns}/player_api.php?username={Uri.EscapeDataString(loadPlaylist.username)}&password={Uri.EscapeDataString(loadPlaylist.password)}&action=get_vod_streams");
+                movieCategories = await GetApiData<List<CategoryDataClass>>(XstreamApiUrl("get_vod_categories"));
+                movieContents = await GetApiData<List<MovieContentDataClass>>(XstreamApiUrl("get_vod_streams"));
 
                 purpleDB.SaveCategoryDB(playlistId, "movie", movieCategories);
                 purpleDB.SaveMovieContentDB(playlistId, movieContents, 500);
@@ -267,8 +267,8 @@ public class DataFetchManager : MonoBehaviour
                 Debug.Log("➡️ Series DB empty — fetching from API");
                 seriesLoaderUI.ShowLoader();
 
-                seriesCategories = await GetApiData<List<CategoryDataClass>>($"{loadPlaylist.dns}/player_api.php?username={Uri.EscapeDataString(loadPlaylist.username)}&password={Uri.EscapeDataString(loadPlaylist.password)}&action=get_series_categories");
-                seriesContents = await GetApiData<List<SeriesContentDataClass>>($"{loadPlaylist.dns}/player_api.php?username={Uri.EscapeDataString(loadPlaylist.username)}&password={Uri.EscapeDataString(loadPlaylist.password)}&action=get_series");
+                seriesCategories = await GetApiData<List<CategoryDataClass>>(XstreamApiUrl("get_series_categories"));
+                seriesContents = await GetApiData<List<SeriesContentDataClass>>(XstreamApiUrl("get_series"));
 
                 purpleDB.SaveCategoryDB(playlistId, "series", seriesCategories);
                 purpleDB.SaveSeriesContentDB(playlistId, seriesContents, 500);
@@ -1142,7 +1142,7 @@ public class DataFetchManager : MonoBehaviour
 
     private string XstreamApiUrl(string action)
     {
-        // Credentials go in the query string, as in the inline URLs above.
+        // Credentials go in the query string.
         return loadPlaylist.dns + "/player_api.php?username=" + Uri.EscapeDataString(loadPlaylist.username) + "&password=" + Uri.EscapeDataString(loadPlaylist.password) + "&action=" + action;
     }
 
