@@ -16,8 +16,8 @@ public class MultiKeyDictionary<T1, T2, T3> : Dictionary<T1, Dictionary<T2, T3>>
             {
                 Add(key, new Dictionary<T2, T3>());
             }
-            TryGetValue(key, out Dictionary<T2, T3> tryGet);
-            return tryGet;
+            TryGetValue(key, out Dictionary<T2, T3> inner);
+            return inner;
         }
     }
 
@@ -26,9 +26,9 @@ public class MultiKeyDictionary<T1, T2, T3> : Dictionary<T1, Dictionary<T2, T3>>
     /// </summary>
     public bool ContainsKey(T1 key1, T2 key2)
     {
-        TryGetValue(key1, out Dictionary<T2, T3> tryGet);
+        TryGetValue(key1, out Dictionary<T2, T3> inner);
 
-        if (tryGet == null) return false;
-        return tryGet.ContainsKey(key2);
+        if (inner == null) return false;
+        return inner.ContainsKey(key2);
     }
 }
