@@ -118,20 +118,20 @@ public class AnnouncementManager : MonoBehaviour
         // Create or update announce objects
         for (int i = 0; i < allAnnounceData.Count; i++)
         {
-            AnnounceObj obj;
+            AnnounceObj announceObj;
 
             // Pool grows by at most one per index, so the indexing on the next line is always in
             // range.
             if (i >= announceObjPool.Count)
             {
                 // Instantiate a new object and add to pool
-                obj = Instantiate(announceObjPrefab, announceScroll.content);
-                announceObjPool.Add(obj);
+                announceObj = Instantiate(announceObjPrefab, announceScroll.content);
+                announceObjPool.Add(announceObj);
             }
 
-            obj = announceObjPool[i];
-            obj.gameObject.SetActive(true);
-            obj.SetData(allAnnounceData[i]);
+            announceObj = announceObjPool[i];
+            announceObj.gameObject.SetActive(true);
+            announceObj.SetData(allAnnounceData[i]);
         }
 
         // Deactivate unused objects
@@ -164,9 +164,9 @@ public class AnnouncementManager : MonoBehaviour
     /// </summary>
     private void ValidateLoginWithCode(string code, Action<CodeDataParse> callback)
     {
-        string appApiCode = screenManager.endPointData.endpoint.app_api_endpoint + code;
-        Debug.Log("ApiCall: " + appApiCode);
-        SDKTest.SendApiRequest(appApiCode, SDKTest.RequestType.GET, null ,null, null, (string response) =>
+        string apiUrl = screenManager.endPointData.endpoint.app_api_endpoint + code;
+        Debug.Log("ApiCall: " + apiUrl);
+        SDKTest.SendApiRequest(apiUrl, SDKTest.RequestType.GET, null ,null, null, (string response) =>
         {
             // The not-found reply is plain text, so it is checked before decoding; decoding it
             // would not give valid JSON.
