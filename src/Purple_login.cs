@@ -75,9 +75,9 @@ public class PurpleLoginManager : MonoBehaviour
         return Regex.IsMatch(email, pattern);
     }
     #region OnClicks
-    public void Button_Login_Register(int num)
+    public void Button_Login_Register(int tab)
     {
-        isRegister = num == 1;
+        isRegister = tab == 1;
 
         loginOrange.enabled = !isRegister;
         registerOrange.enabled = isRegister;
@@ -453,10 +453,10 @@ public class PurpleLoginManager : MonoBehaviour
         );
     }
     #endregion
-    public void Button_Login_Register_ForSetting(int num)
+    public void Button_Login_Register_ForSetting(int tab)
     {
         FromSetting = true;
-        Button_Login_Register(num);
+        Button_Login_Register(tab);
     }
     public void CheckBackCall()
     {
