@@ -220,12 +220,12 @@ public class AllLoginManager : MonoBehaviour
     }
 
     // Login Selected
-    public void Button_LoginOption(int num)
+    public void Button_LoginOption(int option)
     {
-        Button_LoginOptionWithPlaylist(num, null);
+        Button_LoginOptionWithPlaylist(option, null);
     }
 
-    public void Button_LoginOptionWithPlaylist(int num, PlaylistDataClass oldplaylist = null)
+    public void Button_LoginOptionWithPlaylist(int option, PlaylistDataClass oldplaylist = null)
     {
 
         void SetInputActive(bool name, bool url, bool password, bool epg)
@@ -241,7 +241,7 @@ public class AllLoginManager : MonoBehaviour
         currentIndex = 0;
         isPlaylistEdit = oldplaylist != null;
         playlistForEdit = oldplaylist;
-        loginType = num;
+        loginType = option;
 
         ClearInputs();
 
@@ -1873,9 +1873,9 @@ public class AllLoginManager : MonoBehaviour
                 {
                     // Save To Cloud
 
-                    var localPlaylist = playlistManager.playlistFromDB.FindAll(p => !string.IsNullOrEmpty(p.id)).ToList();
+                    var cloudPlaylists = playlistManager.playlistFromDB.FindAll(p => !string.IsNullOrEmpty(p.id)).ToList();
 
-                    if (localPlaylist.Count < 5)
+                    if (cloudPlaylists.Count < 5)
                     {
                         Debug.Log("Add Playlist Cloud and DB");
                         playlistManager.SendToCloud(pdc);
