@@ -743,7 +743,7 @@ public class AllLoginManager : MonoBehaviour
 
                         // The code is stored only after the service accepts it. SavePlaylist later
                         // writes it as reseller_code on type "5" playlists.
-                        loginCode = usernameInput.text.ToString();
+                        loginCode = usernameInput.text;
                         Debug.Log($"CodeValidation_GetSuccess: {loginCode}");
 
                         string decodedResponse = response;
@@ -920,10 +920,10 @@ public class AllLoginManager : MonoBehaviour
 
             // Without multi_profile there is no name field, so every such playlist gets the same
             // fixed name. The duplicate check then depends on server, username and password.
-            string playlistName = codeDataParse.app_conf.multi_profile == "true" ? playlistNameInput.text.ToString() : "Purple Player";
+            string playlistName = codeDataParse.app_conf.multi_profile == "true" ? playlistNameInput.text : "Purple Player";
             string playlistDns = codeDataParse.app_dns[serverSelectDropdown.value].url.ToString();
-            string playlistUsername = usernameInput.text.ToString();
-            string playlistPassowrd = passwordInput.text.ToString();
+            string playlistUsername = usernameInput.text;
+            string playlistPassowrd = passwordInput.text;
 
             // A playlist counts as a duplicate only among type "5" playlists, and only when name,
             // server, username and password all match.
@@ -989,10 +989,10 @@ public class AllLoginManager : MonoBehaviour
 
                 // The server URL here is the one that answered validation. It is not taken from
                 // the dropdown.
-                string playlistName = codeDataParse.app_conf.multi_profile == "true" ? playlistNameInput.text.ToString() : "Purple Player";
+                string playlistName = codeDataParse.app_conf.multi_profile == "true" ? playlistNameInput.text : "Purple Player";
                 string playlistDns = dns;
-                string playlistUsername = usernameInput.text.ToString();
-                string playlistPassowrd = passwordInput.text.ToString();
+                string playlistUsername = usernameInput.text;
+                string playlistPassowrd = passwordInput.text;
 
                 List<PlaylistDataClass> playlistFromDBs = purpleDB.GetAllPlaylistsDB().FindAll(p => p.type == "5");
                 bool exists = playlistFromDBs.Any(p => p.playlist_name == playlistName && p.dns == playlistDns && p.username == playlistUsername && p.password == playlistPassowrd);
@@ -1183,7 +1183,7 @@ public class AllLoginManager : MonoBehaviour
     public async void Button_Activate()
     {
         // Whitespace-only input counts as empty.
-        if (string.IsNullOrEmpty(deviceCodeInput.text.ToString().Trim()))
+        if (string.IsNullOrEmpty(deviceCodeInput.text.Trim()))
         {
             AllLoginToast(SettingManager.GetLocalized("Please_Enter_Activation_Code"));
             Debug.Log("Please enter activation code");
@@ -1204,9 +1204,9 @@ public class AllLoginManager : MonoBehaviour
         string publicIp = await GetIPAddress();
 
         WWWForm form = new();
-        form.AddField("device_code", deviceCodeInput.text.ToString());
+        form.AddField("device_code", deviceCodeInput.text);
         form.AddField("mac_type", "1");
-        form.AddField("mac_address", SystemInfo.deviceUniqueIdentifier.ToString());
+        form.AddField("mac_address", SystemInfo.deviceUniqueIdentifier);
         form.AddField("ip_address", publicIp);
         form.AddField("device_type", SystemInfo.deviceType.ToString());
         form.AddField("platform", "Unity_Windows");
@@ -1233,7 +1233,7 @@ public class AllLoginManager : MonoBehaviour
                     Debug.Log("Code Verified successfully");
                     // The loader stays on after verification. GetPlaylistByDevice turns it off
                     // only on its failure paths.
-                    GetPlaylistByDevice(deviceCodeInput.text.ToString());
+                    GetPlaylistByDevice(deviceCodeInput.text);
                 }
                 else if (response.Contains("Code not found") || response.Contains("Code is Inactive") || response.Contains("Code is Expired"))
                 {
@@ -1404,8 +1404,8 @@ public class AllLoginManager : MonoBehaviour
         form.AddField("device_type", SystemInfo.deviceType.ToString());
         form.AddField("mac_type", "1");
         form.AddField("platform", "Unity_Windows");
-        form.AddField("app_name", Application.productName.ToString());
-        form.AddField("mac_address", SystemInfo.deviceUniqueIdentifier.ToString());
+        form.AddField("app_name", Application.productName);
+        form.AddField("mac_address", SystemInfo.deviceUniqueIdentifier);
         form.AddField("mac_key", deviceKey);
 
         var apiUrl = screenManager.endPointData.endpoint.verifyDevice ?? "";
@@ -1595,8 +1595,8 @@ public class AllLoginManager : MonoBehaviour
         form.AddField("device_type", SystemInfo.deviceType.ToString());
         form.AddField("mac_type", "1");
         form.AddField("platform", "Unity_Windows");
-        form.AddField("app_name", Application.productName.ToString());
-        form.AddField("mac_address", SystemInfo.deviceUniqueIdentifier.ToString());
+        form.AddField("app_name", Application.productName);
+        form.AddField("mac_address", SystemInfo.deviceUniqueIdentifier);
         form.AddField("mac_key", "1234");
 
         var apiUrl = screenManager.endPointData.endpoint.verifyDevice ?? "";
