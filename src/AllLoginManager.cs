@@ -55,7 +55,6 @@ public class AllLoginManager : MonoBehaviour
     [SerializeField] private GameObject activateCodePanel;
     [SerializeField] private TMP_InputField deviceCodeInput;
 
-    // New Panel Reference
     [Header("Mac & Key")]
     [SerializeField] private GameObject macKeyPanel;
     [SerializeField] private TMP_Text macKeyNote;
