@@ -525,7 +525,7 @@ public class DataFetchManager : MonoBehaviour
                 Debug.Log("➡️ Live DB empty — fetching from API");
 
                 liveLoaderUI.ShowLoader();
-                var liveCate = await GetApiData<CategoryContent>($"{OneStreamApiUrl("categories", "live")}");
+                var liveCate = await GetApiData<CategoryContent>(OneStreamApiUrl("categories", "live"));
                 // Live and series content ask for category_id=all; the movie content call below
                 // sends no category filter.
                 var liveCon = await GetApiData<LiveContent>($"{OneStreamApiUrl("content", "live")}&category_id=all");
@@ -546,8 +546,8 @@ public class DataFetchManager : MonoBehaviour
                 Debug.Log("➡️ Movie DB empty — fetching from API");
                 movieLoaderUI.ShowLoader();
 
-                var movieCate = await GetApiData<CategoryContent>($"{OneStreamApiUrl("categories", "vod")}");
-                var movieCon = await GetApiData<MovieContent>($"{OneStreamApiUrl("content", "vod")}");
+                var movieCate = await GetApiData<CategoryContent>(OneStreamApiUrl("categories", "vod"));
+                var movieCon = await GetApiData<MovieContent>(OneStreamApiUrl("content", "vod"));
                 movieCategories = movieCate.content;
                 movieContents = movieCon.content;
 
@@ -565,7 +565,7 @@ public class DataFetchManager : MonoBehaviour
                 Debug.Log("➡️ Series DB empty — fetching from API");
                 seriesLoaderUI.ShowLoader();
 
-                var seriesCate = await GetApiData<CategoryContent>($"{OneStreamApiUrl("categories", "series")}");
+                var seriesCate = await GetApiData<CategoryContent>(OneStreamApiUrl("categories", "series"));
                 var seriesCon = await GetApiData<SeriesContent>($"{OneStreamApiUrl("content", "series")}&category_id=all");
                 seriesCategories = seriesCate.content;
                 seriesContents = seriesCon.content;
