@@ -760,7 +760,7 @@ public class DataFetchManager : MonoBehaviour
                 }
 
                 string decodeCode = response;
-                CodeDataParse EndPoint = null;
+                CodeDataParse parsedCodeData = null;
                 try
                 {
                     // The payload is run through DecodeToken four times in succession before it
@@ -770,14 +770,14 @@ public class DataFetchManager : MonoBehaviour
                         decodeCode = SDKTest.DecodeToken(decodeCode);
                     }
                     Debug.Log("DecodeResponse: " + decodeCode);
-                    EndPoint = JsonUtility.FromJson<CodeDataParse>(decodeCode);
+                    parsedCodeData = JsonUtility.FromJson<CodeDataParse>(decodeCode);
                 }
                 catch (Exception ex)
                 {
                     // Malformed text counts as a failure: the callback gets null.
                     Debug.LogError("LogingWithCode: " + ex.Message);
                 }
-                callback?.Invoke(EndPoint);
+                callback?.Invoke(parsedCodeData);
             },
             error: error =>
             {
