@@ -801,12 +801,12 @@ public class DataFetchManager : MonoBehaviour
     }
 
     /// <summary>
-    /// num selects what to delete for this playlist: 0 = all sections, 1 = live, 2 = movies, 3 =
+    /// dataClear selects what to delete for this playlist: 0 = all sections, 1 = live, 2 = movies, 3 =
     /// series. Any other value, e.g. -1, deletes nothing, so the DB cache is used as is.
     /// </summary>
-    private void ClearDatabase(string playlistId, int num)
+    private void ClearDatabase(string playlistId, int dataClear)
     {
-        switch (num)
+        switch (dataClear)
         {
             case 0:
                 purpleDB.DeleteCategoryDB(playlistId, "live");
