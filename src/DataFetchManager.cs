@@ -1006,7 +1006,7 @@ public class DataFetchManager : MonoBehaviour
         List<TContent> contents,
         Func<TContent, string> getCategoryId,
         Func<TContent, string> getSortTimestamp,
-        Func<TContent, string> streamId)
+        Func<TContent, string> getContentId)
     {
         // Items are matched to categories by string equality of ids; items whose id matches no
         // category appear only in "All", "Recently Added" and "Favorite".
@@ -1052,7 +1052,7 @@ public class DataFetchManager : MonoBehaviour
                 parent_id = 0,
             },
             content = contents
-            .Where(c => FavHisManager.Instance.favoriteFromDB.Any(f => streamId(c) == f.content_id))
+            .Where(c => FavHisManager.Instance.favoriteFromDB.Any(f => getContentId(c) == f.content_id))
             .ToList()
         });
         return allCategorized;
