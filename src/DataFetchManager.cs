@@ -1155,7 +1155,7 @@ public class DataFetchManager : MonoBehaviour
     /// Downloads an M3U file and parses it. A parse exception is routed into the task so the
     /// awaiting caller's catch sees it instead of it escaping from the callback.
     /// </summary>
-    internal static Task<(List<CategoryDataClass> List, List<LiveContentDataClass> Streams)> GetM3UApiData(string url)
+    internal static Task<(List<CategoryDataClass> Categories, List<LiveContentDataClass> Streams)> GetM3UApiData(string url)
     {
         var tcs = new TaskCompletionSource<(List<CategoryDataClass>, List<LiveContentDataClass>)>();
 
