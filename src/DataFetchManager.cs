@@ -964,11 +964,10 @@ public class DataFetchManager : MonoBehaviour
     private Task<T> GetApiData<T>(string url) // API Fetch Get Data
     {
         var tcs = new TaskCompletionSource<T>();
-        string api = url;
-        Debug.Log(api?.Split('?')[0]);
+        Debug.Log(url?.Split('?')[0]);
 
         SDKTest.SendApiRequest(
-            url: api,
+            url: url,
             type: SDKTest.RequestType.GET,
             success: response =>
             {
@@ -1159,12 +1158,11 @@ public class DataFetchManager : MonoBehaviour
     {
         var tcs = new TaskCompletionSource<(List<CategoryDataClass>, List<LiveContentDataClass>)>();
 
-        string api = url;
         // Only the part before '?' is logged so query-string credentials stay out of the log.
-        Debug.Log("ApiCall: " + api?.Split('?')[0]);
+        Debug.Log("ApiCall: " + url?.Split('?')[0]);
 
         SDKTest.SendApiRequest(
-            url: api,
+            url: url,
             type: SDKTest.RequestType.GET,
             success: response =>
             {
