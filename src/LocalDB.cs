@@ -125,14 +125,14 @@ public class LocalDB : MonoBehaviour
     private string GenerateDeviceID()
     {
         // Time part (last 9 digits of epoch milliseconds)
-        string seconds = (DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() % 1000000000).ToString("D9");
+        string timestamp = (DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() % 1000000000).ToString("D9");
 
         // Random part (5 digits)
         int rnd = UnityEngine.Random.Range(10000, 99999);
 
         // Example: epoch milliseconds 1700000123456 % 1000000000 = 123456, which pads to
         // "000123456". With rnd 48213 this gives "00012345648213".
-        return $"{seconds}{rnd}"; // 14-digit Device ID
+        return $"{timestamp}{rnd}"; // 14-digit Device ID
     }
     #endregion Device ID
 
