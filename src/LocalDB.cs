@@ -694,13 +694,13 @@ public class LocalDB : MonoBehaviour
             foreach (var cat in categories)
             {
                 // Convert DB model to your plugin model
-                CategoryDataClass obj = new CategoryDataClass
+                CategoryDataClass category = new CategoryDataClass
                 {
                     category_id = cat.category_id,
                     category_name = cat.category_name,
                     parent_id = cat.parent_id,
                 };
-                result.Add(obj);
+                result.Add(category);
             }
         }
         catch (Exception ex)
