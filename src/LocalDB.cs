@@ -1281,13 +1281,13 @@ public class LocalDB : MonoBehaviour
     public void DeleteFevoriteDB(int local_id)
     {
         // Find the favorite
-        var playlistToDelete = dbManager.Query<FavoriteDataDB>(
+        var favoriteToDelete = dbManager.Query<FavoriteDataDB>(
             "SELECT * FROM FavoriteDataDB WHERE local_id = ?", local_id).FirstOrDefault();
 
-        if (playlistToDelete != null)
+        if (favoriteToDelete != null)
         {
-            dbManager.Delete(playlistToDelete);
-            Debug.Log(string.Format("{0} Favorite deleted", playlistToDelete.local_id));
+            dbManager.Delete(favoriteToDelete);
+            Debug.Log(string.Format("{0} Favorite deleted", favoriteToDelete.local_id));
         }
         else
         {
