@@ -123,9 +123,9 @@ public class ProfileManager : MonoBehaviour
     #region AllProfile
     public void Button_Switchplaylist()
     {
-        foreach (ProfileButtonPrefab obj in createdProfileObjPool)
+        foreach (ProfileButtonPrefab profileButton in createdProfileObjPool)
         {
-            obj.deleteButton.SetActive(false);
+            profileButton.deleteButton.SetActive(false);
         }
         screenManager.ShowExitPopup(SettingManager.GetLocalized("Switch_Playlist"), SettingManager.GetLocalized("Switch_Playlist_Note"), SettingManager.GetLocalized("Yes"), SettingManager.GetLocalized("No"),
             () => { 
@@ -140,9 +140,9 @@ public class ProfileManager : MonoBehaviour
         {
             return;
         }
-        foreach (ProfileButtonPrefab obj in createdProfileObjPool)
+        foreach (ProfileButtonPrefab profileButton in createdProfileObjPool)
         {
-            obj.deleteButton.SetActive(!obj.deleteButton.activeSelf);
+            profileButton.deleteButton.SetActive(!profileButton.deleteButton.activeSelf);
         }
 
     }
@@ -170,9 +170,9 @@ public class ProfileManager : MonoBehaviour
         profileCreatePanel.SetActive(true);
         profileCreatePanelRectTransform.DOAnchorPos(Vector2.zero, .4f).SetEase(Ease.OutCubic);
 
-        foreach (ProfileButtonPrefab obj in createdProfileObjPool)
+        foreach (ProfileButtonPrefab profileButton in createdProfileObjPool)
         {
-            obj.deleteButton.SetActive(false);
+            profileButton.deleteButton.SetActive(false);
         }
 
     }
@@ -232,8 +232,6 @@ public class ProfileManager : MonoBehaviour
         string apiURL = screenManager.endPointData.endpoint.cloud + "/profiles/delete?profile_id=" + profile.profile_id;
         Debug.Log($"ApiCall: {apiURL}");
 
-        string apiMethod = apiURL;
-        int requestType = (int)SDKTest.RequestType.DELETE;
         Dictionary<string, string> headers = new()
         {
             { "Content-Type", "application/json" },
@@ -241,15 +239,15 @@ public class ProfileManager : MonoBehaviour
         };
         string postData = null;
 
-        SDKTest.SendApiRequest(apiMethod, (SDKTest.RequestType)requestType, headers, postData, null, response =>
+        SDKTest.SendApiRequest(apiURL, SDKTest.RequestType.DELETE, headers, postData, null, response =>
         {
             Debug.Log(response);
             ScreenLoader.IsActive(false);
             purpleDB.DeleteProfileDB(profile.local_id);
             PlaylistButtonClick(openPlaylist);
-            foreach (ProfileButtonPrefab obj in createdProfileObjPool)
+            foreach (ProfileButtonPrefab profileButton in createdProfileObjPool)
             {
-                obj.deleteButton.SetActive(false);
+                profileButton.deleteButton.SetActive(false);
 
             }
         }, error =>
@@ -301,9 +299,6 @@ public class ProfileManager : MonoBehaviour
             Debug.Log($"ApiCall: {apiURL}");
 
             // Send delete request for this profile
-            string apiMethod = apiURL;
-            int requestType = (int)SDKTest.RequestType.DELETE;
-
             Dictionary<string, string> headers = new()
             {
                 { "Content-Type", "application/json" },
@@ -312,7 +307,7 @@ public class ProfileManager : MonoBehaviour
 
             string postData = null;
 
-            SDKTest.SendApiRequest(apiMethod, (SDKTest.RequestType)requestType, headers, postData, null, response =>
+            SDKTest.SendApiRequest(apiURL, SDKTest.RequestType.DELETE, headers, postData, null, response =>
             {
                 Debug.Log($"Deleted Profile ID: {profile.profile_id} | Response: {response}");
             }, error =>
@@ -417,12 +412,12 @@ public class ProfileManager : MonoBehaviour
                     ProfileButtonPrefab createdObj = Instantiate(profilePrefab, profilePrefabContent);
                     createdProfileObjPool.Add(createdObj);
                 }
-                ProfileButtonPrefab obj = createdProfileObjPool[i];
-                obj.profileData = openPlaylistProfile[i];
+                ProfileButtonPrefab profileButton = createdProfileObjPool[i];
+                profileButton.profileData = openPlaylistProfile[i];
 
-                obj.SetValue();
-                obj.deleteButton.SetActive(false);
-                obj.gameObject.SetActive(true);
+                profileButton.SetValue();
+                profileButton.deleteButton.SetActive(false);
+                profileButton.gameObject.SetActive(true);
 
             }
 
@@ -561,16 +556,16 @@ public class ProfileManager : MonoBehaviour
             string apiURL = screenManager.endPointData.endpoint.cloud + "/profiles";
             Debug.Log($"ApiCall: {apiURL}");
 
-            var tcs1 = new TaskCompletionSource<string>();
+            var tcs = new TaskCompletionSource<string>();
 
             SDKTest.SendApiRequest(apiURL, SDKTest.RequestType.GET, new Dictionary<string, string>
             {
                 { "Authorization", "Bearer " + SDKTest.GetPurplelogin().data.access_token }
-            }, null, null, response => tcs1.SetResult(response), error => tcs1.SetException(new Exception(error)), true);
+            }, null, null, response => tcs.SetResult(response), error => tcs.SetException(new Exception(error)), true);
 
             try
             {
-                response = await tcs1.Task;
+                response = await tcs.Task;
             }
             catch (Exception ex)
             {
@@ -679,24 +674,22 @@ public class ProfileManager : MonoBehaviour
 
     private void Get_accessToken(Action<bool> callback = null)
     {
-        PurpleLoginDataClass pldc = SDKTest.GetPurplelogin();
+        PurpleLoginDataClass purpleLogin = SDKTest.GetPurplelogin();
 
         string apiURL = screenManager.endPointData.endpoint.cloud + "/login";
         Debug.Log($"ApiCall: {apiURL}");
 
-        string apiMethod = apiURL;
-        int requestType = (int)SDKTest.RequestType.POST;
         Dictionary<string, string> headers = new()
         {
             { "Content-Type", "application/json" }
         };
-        string postData = $"{{\"username\":\"{pldc.data.user.user_id}\",\"password\":\"YOUR_MEDIA_SERVICE_PASSWORD\"}}";
+        string postData = $"{{\"username\":\"{purpleLogin.data.user.user_id}\",\"password\":\"YOUR_MEDIA_SERVICE_PASSWORD\"}}";
 
-        SDKTest.SendApiRequest(apiMethod, (SDKTest.RequestType)requestType, headers, postData, null, Mresponse =>
+        SDKTest.SendApiRequest(apiURL, SDKTest.RequestType.POST, headers, postData, null, response =>
         {
-            JObject json = JObject.Parse(Mresponse);
-            pldc.data.access_token = json["access_token"]?.ToString();
-            SDKTest.SavePurpleLogin(pldc);
+            JObject json = JObject.Parse(response);
+            purpleLogin.data.access_token = json["access_token"]?.ToString();
+            SDKTest.SavePurpleLogin(purpleLogin);
             callback?.Invoke(true);
 
         }, error =>
@@ -765,8 +758,6 @@ public class ProfileManager : MonoBehaviour
             string apiURL = screenManager.endPointData.endpoint.cloud + "/profiles";
             Debug.Log($"ApiCall: {apiURL}");
 
-            string apiMethod = apiURL;
-            int requestType = (int)SDKTest.RequestType.POST;
             Dictionary<string, string> headers = new()
             {
                 { "Content-Type", "application/json" },
@@ -774,7 +765,7 @@ public class ProfileManager : MonoBehaviour
             };
             string postData = $"{{\"playlist_id\":\"{openPlaylist.id}\",\"profile_name\":{JsonConvert.ToString(nameInput.text)},\"pin\":\"{securePin}\",\"parental_pin\":\"\",\"profile_image\":\"{currentProfileImage}\"}}";
 
-            SDKTest.SendApiRequest(apiMethod, (SDKTest.RequestType)requestType, headers, postData, null, response =>
+            SDKTest.SendApiRequest(apiURL, SDKTest.RequestType.POST, headers, postData, null, response =>
             {
                 Debug.Log(response);
                 ProfileDataClass profileData = JsonConvert.DeserializeObject<ProfileDataClass>(response);
@@ -921,15 +912,13 @@ public class ProfileManager : MonoBehaviour
 
         if (!string.IsNullOrEmpty(SDKTest.GetPurplelogin().data.access_token))
         {
-            string apiMethod = apiURL;
-            int requestType = (int)SDKTest.RequestType.PUT;
             var headers = new Dictionary<string, string>
         {
             { "Content-Type", "application/json" },
             { "Authorization", $"Bearer {SDKTest.GetPurplelogin().data.access_token}" }
         };
 
-            SDKTest.SendApiRequest(apiMethod, (SDKTest.RequestType)requestType, headers, jsonBody, null, response =>
+            SDKTest.SendApiRequest(apiURL, SDKTest.RequestType.PUT, headers, jsonBody, null, response =>
             {
                 Debug.Log("API success: " + response);
 
@@ -1075,12 +1064,12 @@ public class ProfileManager : MonoBehaviour
                     PICategoryPrefab createdObj = Instantiate(piCategoryPrefab, piCategoryContent.content);
                     createdPICategoryObjPool.Add(createdObj);
                 }
-                PICategoryPrefab obj = createdPICategoryObjPool[shown++];
+                PICategoryPrefab piCategory = createdPICategoryObjPool[shown++];
 
-                obj.profileImageList = allProfileImages.categories[i];
-                obj.piCategoryName.text = allProfileImages.categories[i].name;
-                obj.CreateProfileImageButtons();
-                obj.gameObject.SetActive(true);
+                piCategory.profileImageList = allProfileImages.categories[i];
+                piCategory.piCategoryName.text = allProfileImages.categories[i].name;
+                piCategory.CreateProfileImageButtons();
+                piCategory.gameObject.SetActive(true);
             }
         }
 
@@ -1131,14 +1120,13 @@ public class ProfileManager : MonoBehaviour
         if(getResult) return getResult;
         else
         {
-            WWWForm form33 = new();
-            form33.AddField("username", playlist.username);
-            form33.AddField("password", playlist.password);
+            WWWForm form = new();
+            form.AddField("username", playlist.username);
+            form.AddField("password", playlist.password);
 
             string xstreamApi2 = playlist.dns + "/player_api.php";
             Debug.Log($"ApiCall: {xstreamApi2}");
-            bool postResult = await PostOrGetLoginApiCall(xstreamApi2, SDKTest.RequestType.POST, form33);
-            return postResult;
+            return await PostOrGetLoginApiCall(xstreamApi2, SDKTest.RequestType.POST, form);
         }
     }
     static Task<bool> PostOrGetLoginApiCall(string url, SDKTest.RequestType type, WWWForm formData = null)
@@ -1174,15 +1162,15 @@ public class ProfileManager : MonoBehaviour
     {
         var tcs = new TaskCompletionSource<bool>();
 
-        WWWForm form33 = new();
-        form33.AddField("username", playlist.username);
-        form33.AddField("password", playlist.password);
+        WWWForm form = new();
+        form.AddField("username", playlist.username);
+        form.AddField("password", playlist.password);
 
         string m3uApi = playlist.dns + "/play/b2c/v1/auth";
         Debug.Log($"ApiCall: {m3uApi}");
 
 
-        SDKTest.SendApiRequest(m3uApi, SDKTest.RequestType.POST, null, null, form33, response =>
+        SDKTest.SendApiRequest(m3uApi, SDKTest.RequestType.POST, null, null, form, response =>
         {
             try
             {
