@@ -126,27 +126,27 @@ public class PlaylistManager : MonoBehaviour
         }
         else
         {
-            foreach (var obj in createdPlaylistobjPool)
+            foreach (var playlistButton in createdPlaylistobjPool)
             {
                 // The !activeSelf test makes a second press toggle the send buttons off again.
                 // Edit and delete are always hidden so only one mode is shown at a time.
-                bool showSendToCloud = !obj.sendToCloudButton.activeSelf
-                && string.IsNullOrEmpty(obj.playlistData.id)
-                && string.IsNullOrEmpty(obj.playlistData.activateDeviceCode);
-                obj.sendToCloudButton.SetActive(showSendToCloud);
-                obj.editButton.SetActive(false);
-                obj.deleteButton.SetActive(false);
+                bool showSendToCloud = !playlistButton.sendToCloudButton.activeSelf
+                && string.IsNullOrEmpty(playlistButton.playlistData.id)
+                && string.IsNullOrEmpty(playlistButton.playlistData.activateDeviceCode);
+                playlistButton.sendToCloudButton.SetActive(showSendToCloud);
+                playlistButton.editButton.SetActive(false);
+                playlistButton.deleteButton.SetActive(false);
             }
         }
     }
 
     private void SetPlaylistButtonStates(bool send, bool edit, bool delete)
     {
-        foreach (var obj in createdPlaylistobjPool)
+        foreach (var playlistButton in createdPlaylistobjPool)
         {
-            obj.sendToCloudButton.SetActive(send);
-            obj.editButton.SetActive(edit);
-            obj.deleteButton.SetActive(delete);
+            playlistButton.sendToCloudButton.SetActive(send);
+            playlistButton.editButton.SetActive(edit);
+            playlistButton.deleteButton.SetActive(delete);
         }
     }
 
@@ -155,13 +155,13 @@ public class PlaylistManager : MonoBehaviour
         if (createdPlaylistobjPool.Count <= 0)
             return;
 
-        foreach (var obj in createdPlaylistobjPool)
+        foreach (var playlistButton in createdPlaylistobjPool)
         {
             // Same toggle as send mode. Panel-linked playlists never get an edit or delete button.
-            bool showEdit = !obj.editButton.activeSelf && string.IsNullOrEmpty(obj.playlistData.activateDeviceCode);
-            obj.sendToCloudButton.SetActive(false);
-            obj.editButton.SetActive(showEdit);
-            obj.deleteButton.SetActive(false);
+            bool showEdit = !playlistButton.editButton.activeSelf && string.IsNullOrEmpty(playlistButton.playlistData.activateDeviceCode);
+            playlistButton.sendToCloudButton.SetActive(false);
+            playlistButton.editButton.SetActive(showEdit);
+            playlistButton.deleteButton.SetActive(false);
         }
     }
 
@@ -170,12 +170,12 @@ public class PlaylistManager : MonoBehaviour
         if (createdPlaylistobjPool.Count <= 0)
             return;
 
-        foreach (var obj in createdPlaylistobjPool)
+        foreach (var playlistButton in createdPlaylistobjPool)
         {
-            bool showDelete = !obj.deleteButton.activeSelf && string.IsNullOrEmpty(obj.playlistData.activateDeviceCode);
-            obj.sendToCloudButton.SetActive(false);
-            obj.editButton.SetActive(false);
-            obj.deleteButton.SetActive(showDelete);
+            bool showDelete = !playlistButton.deleteButton.activeSelf && string.IsNullOrEmpty(playlistButton.playlistData.activateDeviceCode);
+            playlistButton.sendToCloudButton.SetActive(false);
+            playlistButton.editButton.SetActive(false);
+            playlistButton.deleteButton.SetActive(showDelete);
         }
     }
 
@@ -471,8 +471,8 @@ public class PlaylistManager : MonoBehaviour
             }
         }
 
-        foreach (var obj in createdPlaylistobjPool)
-            obj.gameObject.SetActive(false);
+        foreach (var playlistButton in createdPlaylistobjPool)
+            playlistButton.gameObject.SetActive(false);
 
         // Upload is offered only with a login, since it needs the bearer token.
         syncToCloudButton.SetActive(playlistFromDB.Count != 0 && SDKTest.HasPurpleLogin());
@@ -519,9 +519,9 @@ public class PlaylistManager : MonoBehaviour
                 // Reset before the loop, so a change from any one playlist triggers a single
                 // rebuild.
                 syncActivate = false;
-                foreach (var activeF in activatePlaylists)
+                foreach (var activatePlaylist in activatePlaylists)
                 {
-                    yield return StartCoroutine(SyncActivatePlaylist(activeF)); //get playlist from pannel for activatecode
+                    yield return StartCoroutine(SyncActivatePlaylist(activatePlaylist)); //get playlist from pannel for activatecode
                 }
 
                 if (syncActivate)
@@ -545,9 +545,9 @@ public class PlaylistManager : MonoBehaviour
                 Debug.Log("Sync MacKey Playlist With Panel");
 
                 syncMacKey = false;
-                foreach (var activeF in macKeyPlaylists)
+                foreach (var macKeyPlaylist in macKeyPlaylists)
                 {
-                    yield return StartCoroutine(SyncMacKeyPlaylist(activeF));
+                    yield return StartCoroutine(SyncMacKeyPlaylist(macKeyPlaylist));
                 }
 
                 if (syncMacKey)
