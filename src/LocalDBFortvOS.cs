@@ -464,8 +464,8 @@ public class LocalDBFortvOS : MonoBehaviour
         {
             // Profiles may point at either the server id or the local_id, so both are cleared. The
             // playlist row itself is removed only after its profiles.
-            string pid_id = rows[0]["id"]?.ToString();
-            DeleteProfilesByPlaylistId(pid_id);
+            string serverId = rows[0]["id"]?.ToString();
+            DeleteProfilesByPlaylistId(serverId);
             DeleteProfilesByPlaylistId(local_id.ToString());
 
             _SQLite_Execute($"DELETE FROM PlaylistDataDB WHERE local_id = {local_id}");
@@ -565,12 +565,12 @@ public class LocalDBFortvOS : MonoBehaviour
         {
             // Each profile's favourites are removed by its profile_id when present. The playlistId
             // pass runs once per profile row, with the same effect each time.
-            string lid = row["local_id"].ToString();
-            string pid = row["profile_id"]?.ToString();
-            _SQLite_Execute($"DELETE FROM ProfileDataDB WHERE local_id = {lid}");
-            if (!string.IsNullOrEmpty(pid))
+            string localId = row["local_id"].ToString();
+            string profileId = row["profile_id"]?.ToString();
+            _SQLite_Execute($"DELETE FROM ProfileDataDB WHERE local_id = {localId}");
+            if (!string.IsNullOrEmpty(profileId))
             {
-                DeleteFavoritesByProfileId(pid);
+                DeleteFavoritesByProfileId(profileId);
             }
             DeleteFavoritesByProfileId(playlistId);
         }
