@@ -831,8 +831,8 @@ public class SettingManager : MonoBehaviour
         localizedText = new Dictionary<string, string>();
         // LanguageId indexes languageJsonFile directly. A stored id at or beyond the list length
         // throws here.
-        string langCode = languageJsonFile[LanguageId].text;
-        allTranslate = JsonUtility.FromJson<AllTranslateData>(langCode);
+        string languageJson = languageJsonFile[LanguageId].text;
+        allTranslate = JsonUtility.FromJson<AllTranslateData>(languageJson);
         if (allTranslate != null && allTranslate.items != null)
         {
             foreach (var item in allTranslate.items)
@@ -1455,19 +1455,19 @@ public class SettingManager : MonoBehaviour
         }
     }
     /// <summary>
-    /// Shows only the panel at index num and dims every other button to alpha 150. It loops over
+    /// Shows only the panel at the given index and dims every other button to alpha 150. It loops over
     /// allSettingButton.Count and indexes allSettingPanel with the same i, so both lists must stay
     /// paired one-to-one and in the same order.
     /// </summary>
-    private void OpenSetting(int num)
+    private void OpenSetting(int index)
     {
         for (int i = 0; i < allSettingButton.Count; i++)
         {
-            allSettingPanel[i].SetActive(i == num ? true : false);
+            allSettingPanel[i].SetActive(i == index ? true : false);
             // Child 1 of each button must be an Image and child 2 a TMP_Text. The selected button
             // draws at alpha 255, the others at 150 (about 59%).
-            allSettingButton[i].transform.GetChild(1).GetComponent<Image>().color = i == num ? new Color32(255, 255, 255, 255) : new Color32(255, 255, 255, 150);
-            allSettingButton[i].transform.GetChild(2).GetComponent<TMP_Text>().color = i == num ? new Color32(255, 255, 255, 255) : new Color32(255, 255, 255, 150);
+            allSettingButton[i].transform.GetChild(1).GetComponent<Image>().color = i == index ? new Color32(255, 255, 255, 255) : new Color32(255, 255, 255, 150);
+            allSettingButton[i].transform.GetChild(2).GetComponent<TMP_Text>().color = i == index ? new Color32(255, 255, 255, 255) : new Color32(255, 255, 255, 150);
         }
     }
     [Header("Top")]
