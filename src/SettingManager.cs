@@ -378,14 +378,14 @@ public class SettingManager : MonoBehaviour
     /// Only 0 and 1 set KeepCloudPlaylistAsLocal. Any other value leaves the previous choice and
     /// logs out anyway.
     /// </summary>
-    public void Logout_On_Logout(int num)
+    public void Logout_On_Logout(int keepAsLocal)
     {
-        if (num == 0)
+        if (keepAsLocal == 0)
         {
             Debug.Log("Logout With No");
             KeepCloudPlaylistAsLocal = 0;
         }
-        else if (num == 1)
+        else if (keepAsLocal == 1)
         {
             Debug.Log("Logout With Yes,Keep");
             KeepCloudPlaylistAsLocal = 1;
@@ -576,14 +576,14 @@ public class SettingManager : MonoBehaviour
                 playlistNameText.text = playlistInfo.playlist_name;
                 // The JObject lookups throw if user_info or any key is missing, and that throw
                 // happens after the loader has already been hidden.
-                JObject obj = JObject.Parse(response);
-                UserNameText.text = (obj["user_info"]["username"]).ToString();
-                accountStatusText.text = (obj["user_info"]["status"]).ToString();
+                JObject json = JObject.Parse(response);
+                UserNameText.text = (json["user_info"]["username"]).ToString();
+                accountStatusText.text = (json["user_info"]["status"]).ToString();
                 isTrialText.text = "No";
-                activeConnectionText.text = (obj["user_info"]["active_connections"]).ToString();
-                createdDateText.text = FormatDate((obj["user_info"]["created_at"]).ToString(), "dd MMM yyyy");
-                expiredDateText.text = string.IsNullOrEmpty((obj["user_info"]["expire_at"]).ToString()) ? "N/A" : FormatDate((obj["user_info"]["expire_at"]).ToString(), "dd MMM yyyy");
-                maxConnectionText.text = (obj["user_info"]["max_connections"]).ToString();
+                activeConnectionText.text = (json["user_info"]["active_connections"]).ToString();
+                createdDateText.text = FormatDate((json["user_info"]["created_at"]).ToString(), "dd MMM yyyy");
+                expiredDateText.text = string.IsNullOrEmpty((json["user_info"]["expire_at"]).ToString()) ? "N/A" : FormatDate((json["user_info"]["expire_at"]).ToString(), "dd MMM yyyy");
+                maxConnectionText.text = (json["user_info"]["max_connections"]).ToString();
 
             },
             (error) =>
