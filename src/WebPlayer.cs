@@ -1891,9 +1891,9 @@ public class WebPlayer : MonoBehaviour
     /// </summary>
     void Button_NextAndPerviousEpisode(int num)
     {
-        int ind = currentVideoIndex + num;
-        if (ind < 0) { return; }
-        if (ind >= playSeriesEpisodes.Count) { return; }
+        int nextVideoIndex = currentVideoIndex + num;
+        if (nextVideoIndex < 0) { return; }
+        if (nextVideoIndex >= playSeriesEpisodes.Count) { return; }
 
         currentVideoIndex = currentVideoIndex + num;
 
