@@ -2475,16 +2475,16 @@ public class DetailManager : MonoBehaviour
     /// <summary>
     /// Handles a date button selection: stores index and refreshes the catch-up list for that date.
     /// </summary>
-    public void CatchupDateButtonClick(int num)
+    public void CatchupDateButtonClick(int dateNumber)
     {
-        Debug.Log($"CatchUp {groupedEpg[num].date} Date Button Click");
+        Debug.Log($"CatchUp {groupedEpg[dateNumber].date} Date Button Click");
 
-        selectedDate = num;
+        selectedDate = dateNumber;
         catchUpDateScroll.scroller.RefreshActiveCellViews();
 
         // Each date shows its own entry list; selectedDate drives the date button highlight on
         // refresh.
-        catchUpDetailScroll.currentDateEpgs = groupedEpg[num].epgs;
+        catchUpDetailScroll.currentDateEpgs = groupedEpg[dateNumber].epgs;
         catchUpDetailScroll.scroller.ReloadData();
     }
 
