@@ -2733,7 +2733,7 @@ public class DetailManager : MonoBehaviour
         // Calculate aspect ratio
         float aspectRatio = spriteWidth / spriteHeight;
 
-        float minHeight = 0;
+        float minAspectRatio = 0;
         // Base size for 1080p
         float baseHeight = 311f;
         float baseWidth = 216f;
@@ -2742,7 +2742,7 @@ public class DetailManager : MonoBehaviour
         float scaleFactor;
         // The image is scaled uniformly to a 311-unit base height and centered on its anchor, so a
         // 1920x1080 backdrop becomes about 553x311.
-        if (aspectRatio > minHeight)
+        if (aspectRatio > minAspectRatio)
         {
             // Fit Height
             scaleFactor = baseHeight / spriteHeight;
