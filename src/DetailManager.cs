@@ -1446,8 +1446,7 @@ public class DetailManager : MonoBehaviour
     /// </summary>
     private static DateTime ConvertUnixTimestamp(long unixTimestamp)
     {
-        DateTime dateTime = DateTimeOffset.FromUnixTimeSeconds(unixTimestamp).UtcDateTime;
-        return dateTime.ToLocalTime();
+        return DateTimeOffset.FromUnixTimeSeconds(unixTimestamp).UtcDateTime.ToLocalTime();
     }
 
     /// <summary>
