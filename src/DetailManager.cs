@@ -2403,12 +2403,12 @@ public class DetailManager : MonoBehaviour
         // CatchupDateButtonClick uses.
         for (int i = 0; i < groupedEpg.Count; i++)
         {
-            CatchupDate data = new()
+            CatchupDate catchupDate = new()
             {
                 date = groupedEpg[i].date,
                 dateNumber = i
             };
-            groupedData.Add(data);
+            groupedData.Add(catchupDate);
         }
 
         // Update Scroller
