@@ -41,8 +41,8 @@ public class CatchUpDetailBtn : EnhancedScrollerCellView
 
         // Timestamps are read as Unix seconds, unlike EpgListObj these are not checked for
         // milliseconds. Example: 1700000000 becomes a local time such as 10:13 PM.
-        System.DateTime startDateTime = System.DateTimeOffset.FromUnixTimeSeconds(long.Parse(epgData.start_timestamp.ToString())).LocalDateTime;
-        System.DateTime stopDateTime = System.DateTimeOffset.FromUnixTimeSeconds(long.Parse(epgData.stop_timestamp.ToString())).LocalDateTime;
+        System.DateTime startDateTime = System.DateTimeOffset.FromUnixTimeSeconds(epgData.start_timestamp).LocalDateTime;
+        System.DateTime stopDateTime = System.DateTimeOffset.FromUnixTimeSeconds(epgData.stop_timestamp).LocalDateTime;
         // "hh" is the 12-hour clock, so 22:05 shows as 10:05 PM.
         string startTimeString = startDateTime.ToString("hh:mm tt");
         string stopTimeString = stopDateTime.ToString("hh:mm tt");
