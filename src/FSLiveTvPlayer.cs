@@ -89,7 +89,7 @@ public class FSLiveTvPlayer : MonoBehaviour
     DateTime startTime;
     DateTime stopTime;
 
-    int num = 0;
+    int aspectMode = 0;
 
     private RenderTexture downsampleRT;
     private int lastHash;
@@ -437,7 +437,7 @@ public class FSLiveTvPlayer : MonoBehaviour
     }
 
     /// <summary>
-    /// Cycles Fit, Zoom, Fill on each press; num holds the mode the next press applies, and the
+    /// Cycles Fit, Zoom, Fill on each press; aspectMode holds the mode the next press applies, and the
     /// label hides after 2 seconds.
     /// </summary>
     public void Button_aspectRatio()
@@ -461,31 +461,31 @@ public class FSLiveTvPlayer : MonoBehaviour
         rectTransform.localScale = new Vector3(1, 1, 1);
 
         // Step 1: Fit the video within the parent
-        if (num == 0)
+        if (aspectMode == 0)
         {
             aspectFitter.enabled = true;
             aspectFitter.aspectMode = AspectRatioFitter.AspectMode.FitInParent;
             aspectFitter.aspectRatio = (float)16 / 9;
 
-            num = 1;
+            aspectMode = 1;
             aspectRationText.text = "Fit";
             Debug.Log("Fit");
         }
         // Step 2: Zoom to fill the parent (Crop edges if needed)
-        else if (num == 1)
+        else if (aspectMode == 1)
         {
             rectTransform.anchorMin = new Vector2(0, 0);
             rectTransform.anchorMax = new Vector2(1, 1);
             rectTransform.localScale = new Vector3(1.1f, 1.1f, 1.1f); // Slight zoom for cropping
 
-            num = 2;
+            aspectMode = 2;
             aspectRationText.text = "Zoom";
             Debug.Log("Zoom");
         }
         // Step 3: Stretch to fill the parent completely
-        else if (num == 2)
+        else if (aspectMode == 2)
         {
-            num = 0;
+            aspectMode = 0;
             aspectRationText.text = "Fill";
             Debug.Log("fill");
         }
