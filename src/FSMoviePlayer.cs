@@ -55,7 +55,7 @@ public class FSMoviePlayer : MonoBehaviour
     string openCatchupStreamId = string.Empty;
     MovieContentDataClass openMovieContentForFSPlayer;
     EpgDataClass openCatchupEpgData;
-    int num = 0;
+    int aspectMode = 0;
 
     private RenderTexture downsampleRT;
     private int lastHash;
@@ -226,11 +226,11 @@ public class FSMoviePlayer : MonoBehaviour
     }
 
     /// <summary>
-    /// Skips 30 seconds per step; a negative num seeks back.
+    /// Skips 30 seconds per step; negative steps seek back.
     /// </summary>
-    public void Button_MoveBackForward(int num)
+    public void Button_MoveBackForward(int steps)
     {
-        VLCPlayer.SetTime(VLCPlayer.Time + (30 * 1000 * num));
+        VLCPlayer.SetTime(VLCPlayer.Time + (30 * 1000 * steps));
     }
 
     public void Button_Track()
@@ -240,8 +240,8 @@ public class FSMoviePlayer : MonoBehaviour
     }
 
     /// <summary>
-    /// Cycles Fit, Zoom, Fill the same way as the live player; num here is the class field, not the
-    /// seek parameter.
+    /// Cycles Fit, Zoom, Fill the same way as the live player; aspectMode holds the mode the next
+    /// press applies.
     /// </summary>
     public void Button_aspectRatio()
     {
@@ -261,31 +261,31 @@ public class FSMoviePlayer : MonoBehaviour
         rectTransform.localScale = new Vector3(1, 1, 1);
 
         // Step 1: Fit the video within the parent
-        if (num == 0)
+        if (aspectMode == 0)
         {
             aspectFitter.enabled = true;
             aspectFitter.aspectMode = AspectRatioFitter.AspectMode.FitInParent;
             aspectFitter.aspectRatio = (float)16 / 9;
 
-            num = 1;
+            aspectMode = 1;
             aspectRationText.text = "Fit";
             Debug.Log("Fit");
         }
         // Step 2: Zoom to fill the parent (Crop edges if needed)
-        else if (num == 1)
+        else if (aspectMode == 1)
         {
             rectTransform.anchorMin = new Vector2(0, 0);
             rectTransform.anchorMax = new Vector2(1, 1);
             rectTransform.localScale = new Vector3(1.1f, 1.1f, 1.1f); // Slight zoom for cropping
 
-            num = 2;
+            aspectMode = 2;
             aspectRationText.text = "Zoom";
             Debug.Log("Zoom");
         }
         // Step 3: Stretch to fill the parent completely
-        else if (num == 2)
+        else if (aspectMode == 2)
         {
-            num = 0;
+            aspectMode = 0;
             aspectRationText.text = "Fill";
             Debug.Log("fill");
         }
