@@ -32,7 +32,7 @@ public class FSSeriesPlayer : MonoBehaviour
     [SerializeField] private UnityEngine.UI.RawImage videoRawImage_iOS;
 
     [SerializeField] private int currentVideoIndex = 0;
-    int num;
+    int aspectMode;
     List<EpisodeDataClass> playSeriesEpisodes = new List<EpisodeDataClass>();
 
     void Start()
@@ -66,12 +66,12 @@ public class FSSeriesPlayer : MonoBehaviour
 
 
     /// <summary>
-    /// num must be a valid index into playingEpisodes, because PlayNext indexes the list without a
+    /// startIndex must be a valid index into playingEpisodes, because PlayNext indexes the list without a
     /// bounds check.
     /// </summary>
-    public void SetFullScreenSeriesPlayer(List<EpisodeDataClass> playingEpisodes, int num)
+    public void SetFullScreenSeriesPlayer(List<EpisodeDataClass> playingEpisodes, int startIndex)
     {
-        currentVideoIndex = num;
+        currentVideoIndex = startIndex;
         playSeriesEpisodes = playingEpisodes;
         VLCPlayer.gameObject.SetActive(true);
         VLCPlayer_iOS.gameObject.SetActive(false);
@@ -145,11 +145,11 @@ public class FSSeriesPlayer : MonoBehaviour
             DetailManager.Instance.BackFromFSSeriesPlayer();
         }
     }
-    public void Button_NextAndPerviousEpisode(int num)
+    public void Button_NextAndPerviousEpisode(int step)
     {
-        // num is +1 or -1 from the buttons; the index only changes once the target has been
+        // step is +1 or -1 from the buttons; the index only changes once the target has been
         // checked against both ends.
-        int nextVideoIndex = currentVideoIndex + num;
+        int nextVideoIndex = currentVideoIndex + step;
         if (nextVideoIndex < 0)
         {
             FSSeriesToast(SettingManager.GetLocalized("No_Previous_Episode"));
@@ -160,14 +160,14 @@ public class FSSeriesPlayer : MonoBehaviour
             FSSeriesToast(SettingManager.GetLocalized("No_Next_Episode"));
             return;
         }
-        currentVideoIndex += num;
+        currentVideoIndex += step;
         PlayNext();
     }
-    public void Button_MoveBackForward(int num)
+    public void Button_MoveBackForward(int steps)
     {
-        // Skips 30 seconds per step of num; the time is in milliseconds, so num = -1 rewinds by
+        // Skips 30 seconds per step; the time is in milliseconds, so steps = -1 rewinds by
         // 30000.
-        VLCPlayer.SetTime(VLCPlayer.Time + (30000 * num));
+        VLCPlayer.SetTime(VLCPlayer.Time + (30000 * steps));
     }
     public void Button_Track()
     {
@@ -177,7 +177,7 @@ public class FSSeriesPlayer : MonoBehaviour
 
 
     /// <summary>
-    /// The num field cycles Fit → Zoom → Fill. It holds the next mode, so the label shows the mode
+    /// The aspectMode field cycles Fit → Zoom → Fill. It holds the next mode, so the label shows the mode
     /// just applied. Each press first clears the fitter and stretches the rect, and that cleared
     /// state is the Fill mode.
     /// </summary>
@@ -196,29 +196,29 @@ public class FSSeriesPlayer : MonoBehaviour
         rawImageRect.offsetMax = new Vector2(0, 0);
         rawImageRect.localScale = new Vector3(1, 1, 1);
 
-        if (num == 0)
+        if (aspectMode == 0)
         {
             aspectRatioFilter.enabled = true;
             aspectRatioFilter.aspectMode = UnityEngine.UI.AspectRatioFitter.AspectMode.FitInParent;
             aspectRatioFilter.aspectRatio = 16f / 9f;
 
-            num = 1;
+            aspectMode = 1;
             aspectRationText.text = "Fit";
             Debug.Log("Fit");
         }
-        else if (num == 1)
+        else if (aspectMode == 1)
         {
             rawImageRect.anchorMin = new Vector2(0f, 0f);
             rawImageRect.anchorMax = new Vector2(1f, 1f);
             rawImageRect.localScale = new Vector3(1.1f, 1.1f, 1.1f);
 
-            num = 2;
+            aspectMode = 2;
             aspectRationText.text = "Zoom";
             Debug.Log("Zoom");
         }
-        else if (num == 2)
+        else if (aspectMode == 2)
         {
-            num = 0;
+            aspectMode = 0;
             aspectRationText.text = "Fill";
             Debug.Log("fill");
         }
