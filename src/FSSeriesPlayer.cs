@@ -97,16 +97,16 @@ public class FSSeriesPlayer : MonoBehaviour
         VLCPlayer.Stop();
         VLCPlayer.gameObject.GetComponent<UnityEngine.UI.RawImage>().texture = splash;
 
-        PlaylistDataClass detail = ProfileManager.Instance.openPlaylist;
+        PlaylistDataClass playlist = ProfileManager.Instance.openPlaylist;
         string url = "";
         // Types "1" and "5" build the address from the playlist credentials, for example
         // dns/series/user/pass/123.mkv. Type "4" takes a direct link, and any other type leaves
         // url empty, so nothing plays.
-        if(detail.type == "1" || detail.type == "5") 
+        if(playlist.type == "1" || playlist.type == "5") 
         {
-            url = detail.dns + "/series/" + detail.username + "/" + detail.password + "/" + itemDetail.id + "." + itemDetail.container_extension;
+            url = playlist.dns + "/series/" + playlist.username + "/" + playlist.password + "/" + itemDetail.id + "." + itemDetail.container_extension;
         }
-        else if (detail.type == "4") 
+        else if (playlist.type == "4") 
         {
             url = GetAvailableURL(itemDetail.links);
         }
