@@ -311,9 +311,7 @@ public class ScreenManager : MonoBehaviour
 
     private void AppUpdateCall(VersionInfo info)
     {
-        string url = string.Empty;
-
-        url = info.version_download_url;
+        string url = info.version_download_url;
 
         if (!string.IsNullOrEmpty(url))
         {
@@ -633,8 +631,7 @@ public class ScreenManager : MonoBehaviour
 
     private static Color ColorFromHex(string hex)
     {
-        bool temp = ColorUtility.TryParseHtmlString(hex, out Color color);
-        if (temp)
+        if (ColorUtility.TryParseHtmlString(hex, out Color color))
         {
             return color;
         }
