@@ -495,11 +495,11 @@ public class DeshBoardManager : MonoBehaviour
 
     #region UTILITY
     /// <summary>
-    /// Hides all scrolls first. The caller then shows only the one it filled. Index num highlights
+    /// Hides all scrolls first. The caller then shows only the one it filled. selectedIndex highlights
     /// the matching button; the order of dataScrollButtons must be live, movies, series, catch-up
     /// to match 0–3.
     /// </summary>
-    private void ChangeButtonSprite(int num)
+    private void ChangeButtonSprite(int selectedIndex)
     {
         liveScroll.gameObject.SetActive(false);
         movieScroll.gameObject.SetActive(false);
@@ -507,11 +507,11 @@ public class DeshBoardManager : MonoBehaviour
 
         for (int i = 0; i < dataScrollButtons.Count; i++)
         {
-            dataScrollButtons[i].image.material = (i == num) ? screenManager.theme3Mat : screenManager.theme2Mat;
+            dataScrollButtons[i].image.material = (i == selectedIndex) ? screenManager.theme3Mat : screenManager.theme2Mat;
             // Child 0 must be an Image and child 1 a TMP_Text. Unselected icons and labels get
             // alpha 150 of 255, about 59% opacity.
-            dataScrollButtons[i].transform.GetChild(0).GetComponent<Image>().color = (i == num) ? new Color32(255, 255, 255, 255) : new Color32(255, 255, 255, 150);
-            dataScrollButtons[i].transform.GetChild(1).GetComponent<TMP_Text>().color = (i == num) ? new Color32(255, 255, 255, 255) : new Color32(255, 255, 255, 150);
+            dataScrollButtons[i].transform.GetChild(0).GetComponent<Image>().color = (i == selectedIndex) ? new Color32(255, 255, 255, 255) : new Color32(255, 255, 255, 150);
+            dataScrollButtons[i].transform.GetChild(1).GetComponent<TMP_Text>().color = (i == selectedIndex) ? new Color32(255, 255, 255, 255) : new Color32(255, 255, 255, 150);
         }
     }
 
@@ -583,21 +583,17 @@ public class DeshBoardManager : MonoBehaviour
                     return;
                 }
 
-                string nn = currentPrograms[0].title;
                 // Guide titles and descriptions arrive Base64 encoded and are decoded as UTF-8.
                 // Invalid Base64 makes Convert throw here.
-                nName = Encoding.UTF8.GetString(Convert.FromBase64String(nn));
+                nName = Encoding.UTF8.GetString(Convert.FromBase64String(currentPrograms[0].title));
 
-                string np = currentPrograms[0].description;
-                nPlot = Encoding.UTF8.GetString(Convert.FromBase64String(np));
+                nPlot = Encoding.UTF8.GetString(Convert.FromBase64String(currentPrograms[0].description));
 
                 if (currentPrograms.Count() > 1)
                 {
-                    string nxn = currentPrograms[1].title;
-                    nxName = Encoding.UTF8.GetString(Convert.FromBase64String(nxn));
+                    nxName = Encoding.UTF8.GetString(Convert.FromBase64String(currentPrograms[1].title));
 
-                    string nxp = currentPrograms[1].description;
-                    nxPlot = Encoding.UTF8.GetString(Convert.FromBase64String(nxp));
+                    nxPlot = Encoding.UTF8.GetString(Convert.FromBase64String(currentPrograms[1].description));
                 }
 
                 if (!string.IsNullOrEmpty(nName))
@@ -782,19 +778,15 @@ public class DeshBoardManager : MonoBehaviour
                     return;
                 }
 
-                string nc = currentPrograms[0].title;
-                ncName = Encoding.UTF8.GetString(Convert.FromBase64String(nc));
+                ncName = Encoding.UTF8.GetString(Convert.FromBase64String(currentPrograms[0].title));
 
-                string np = currentPrograms[0].description;
-                ncPlot = Encoding.UTF8.GetString(Convert.FromBase64String(np));
+                ncPlot = Encoding.UTF8.GetString(Convert.FromBase64String(currentPrograms[0].description));
 
                 if (currentPrograms.Count() > 1)
                 {
-                    string nxc = currentPrograms[1].title;
-                    nxcName = Encoding.UTF8.GetString(Convert.FromBase64String(nxc));
+                    nxcName = Encoding.UTF8.GetString(Convert.FromBase64String(currentPrograms[1].title));
 
-                    string nxp = currentPrograms[1].description;
-                    nxcPlot = Encoding.UTF8.GetString(Convert.FromBase64String(nxp));
+                    nxcPlot = Encoding.UTF8.GetString(Convert.FromBase64String(currentPrograms[1].description));
                 }
 
                 if (!string.IsNullOrEmpty(ncName))
