@@ -57,11 +57,11 @@ public class TvButtonSelected : MonoBehaviour
                 return;
             }
 
-            Invoke(nameof(ZZZZZ), 0.3f);
+            Invoke(nameof(RestoreSelection), 0.3f);
         }
     }
 
-    void ZZZZZ()
+    void RestoreSelection()
     {
         // lastSelected is reused only while it still sits under one of this panel's direct
         // children.
