@@ -48,9 +48,9 @@ public class CustomScrollOnMouseWheel : MonoBehaviour, IBeginDragHandler, IEndDr
         }
         // Any active blocking object, such as a panel on top, stops all scrolling. A null entry
         // throws here.
-        foreach (GameObject obj in preventFromThisObj)
+        foreach (GameObject blocker in preventFromThisObj)
         {
-            if (obj.activeInHierarchy)
+            if (blocker.activeInHierarchy)
             {
                 return;
             }
