@@ -54,10 +54,9 @@ public class ScrollFocusHandler : MonoBehaviour
         var cell = selected.GetComponentInParent<EnhancedScrollerCellView>();
         if (cell != null)
         {
-            int index = cell.dataIndex;
             // Offsets of 0.5 centre the selected cell's middle in the viewport. This runs every
             // frame while the cell stays selected.
-            scroller.JumpToDataIndex(index, 0.5f, 0.5f, true);
+            scroller.JumpToDataIndex(cell.dataIndex, 0.5f, 0.5f, true);
         }
     }
 
