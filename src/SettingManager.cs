@@ -465,10 +465,10 @@ public class SettingManager : MonoBehaviour
     }
 
     /*Login OR Register Account*/
-    public void Button_Login_Register(int num)
+    public void Button_Login_Register(int tab)
     {
         screenManager.SetActiveScreen(screenManager.purpleLogInScreen);
-        PurpleLoginManager.Instance.Button_Login_Register_ForSetting(num);
+        PurpleLoginManager.Instance.Button_Login_Register_ForSetting(tab);
     }
 
     /*Playlist Info*/

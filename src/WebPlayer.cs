@@ -1886,16 +1886,16 @@ public class WebPlayer : MonoBehaviour
 
 
     /// <summary>
-    /// num is the step, +1 or -1. A target outside 0..Count-1 is ignored, so the index always stays
+    /// step is +1 or -1. A target outside 0..Count-1 is ignored, so the index always stays
     /// valid for PlayNext.
     /// </summary>
-    void Button_NextAndPerviousEpisode(int num)
+    void Button_NextAndPerviousEpisode(int step)
     {
-        int nextVideoIndex = currentVideoIndex + num;
+        int nextVideoIndex = currentVideoIndex + step;
         if (nextVideoIndex < 0) { return; }
         if (nextVideoIndex >= playSeriesEpisodes.Count) { return; }
 
-        currentVideoIndex = currentVideoIndex + num;
+        currentVideoIndex = currentVideoIndex + step;
 
         // The web view is deactivated first so that Initi's SetActive(true) reactivates it before
         // the new episode page is loaded.
