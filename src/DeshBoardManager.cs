@@ -175,7 +175,7 @@ public class DeshBoardManager : MonoBehaviour
     }
 
     #region PLAY_PAUSE_PLAYER
-    public void Pause_Play_BackPlayer(int num)
+    public void Pause_Play_BackPlayer(int action)
     {
         
     }

@@ -2765,10 +2765,10 @@ public class DetailManager : MonoBehaviour
     ///<summary>
     ///For live player in detail, paused if playing state or replay if paused state to call require
     ///</summary>
-    public void Pause_Play_LivePlayer(int num)
+    public void Pause_Play_LivePlayer(int action)
     {
         // Case 0 - pause if state is playing
-        if (num == 0)
+        if (action == 0)
         {
             if (livePlayer.mediaPlayer != null && livePlayer.IsPlaying)
             {
@@ -2776,7 +2776,7 @@ public class DetailManager : MonoBehaviour
             }
         }
         // Case 1 - replay if state is pause
-        else if (num == 1)
+        else if (action == 1)
         {
             // Resumes only from the Paused state, so a stopped or errored player is left as it is.
             if (livePlayer.mediaPlayer != null && livePlayer.mediaPlayer.State == VLCState.Paused)
